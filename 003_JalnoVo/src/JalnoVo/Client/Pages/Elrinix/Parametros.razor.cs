@@ -1,0 +1,50 @@
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.JSInterop;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Net.Http.Json;
+using System.Threading.Tasks;
+
+namespace JalnoVo.Client.Pages.Elrinix
+{
+    /// <summary>
+    /// The route is only reachable by signed-in users.
+    /// </summary>
+    [Authorize]
+    [Route("/parametros")]
+    public class Parametros : ComponentBase
+    {
+        [Inject]
+        private IJSRuntime JS { get; set; }
+
+        [Inject]
+        private HttpClient Http { get; set; }
+
+        List<Parametros> parametros = new List<Parametros>();
+
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
+        {
+            // Sequence numbers 0 and 1 must stay fixed literals so the renderer can match these
+            // two markup blocks between renders.
+            builder.AddMarkupContent(0, "<h1>Parámetros de Archivos Planos</h1>\r\n<br>\r\n\r\n\r\n\r\n<br>\r\n\r\n\r\n");
+            builder.AddMarkupContent(1, "<div class=\"col-lg-12 control-section\"><div class=\"content-wrapper\"><div class=\"row\"></div></div></div>");
+        }
+
+        protected override async Task OnInitializedAsync()
+        {
+            // The first render happens before this await completes, so the field starts as an
+            // empty list.
+            await CargarParametros();
+        }
+
+        private async Task CargarParametros()
+        {
+            // GetFromJsonAsync throws on a non-success status, and a JSON null body yields null,
+            // which replaces the initial empty list.
+            var query = await Http.GetFromJsonAsync<List<Parametros>>("Parametros/GetTodoParametro");
+            parametros = query;
+        }
+    }
+}
