@@ -15,7 +15,6 @@ using JalnoVo.Client.Helpers;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components.Authorization;
-using Syncfusion.Blazor.Notifications;
 
 namespace JalnoVo.Client.Pages.Compras
 {

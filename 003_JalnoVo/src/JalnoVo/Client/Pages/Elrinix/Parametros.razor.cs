@@ -22,7 +22,7 @@ namespace JalnoVo.Client.Pages.Elrinix
         [Inject]
         private HttpClient Http { get; set; }
 
-        List<Parametros> parametros = new List<Parametros>();
+        List<JalnoVo.Shared.Parametros> parametros = new List<JalnoVo.Shared.Parametros>();
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -43,7 +43,7 @@ namespace JalnoVo.Client.Pages.Elrinix
         {
             // GetFromJsonAsync throws on a non-success status, and a JSON null body yields null,
             // which replaces the initial empty list.
-            var query = await Http.GetFromJsonAsync<List<Parametros>>("Parametros/GetTodoParametro");
+            var query = await Http.GetFromJsonAsync<List<JalnoVo.Shared.Parametros>>("Parametros/GetTodoParametro");
             parametros = query;
         }
     }

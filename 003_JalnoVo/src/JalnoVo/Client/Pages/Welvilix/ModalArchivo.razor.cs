@@ -10,13 +10,11 @@ using System.Net.Http.Json;
 using System.Threading.Tasks;
 using Radzen;
 using JalnoVo.Shared;
-using JalnoVo.Client.Services;
 using System.Linq.Dynamic.Core;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using Radzen.Blazor;
 using JalnoVo.Client.Shared;
-using JalnoVo.Client.Services.Interfaces;
 using JalnoVo.Client.Helpers;
 
 namespace JalnoVo.Client.Pages.Welvilix

@@ -21,7 +21,6 @@ using Microsoft.JSInterop;
 using JalnoVo.Client.Helpers;
 using JalnoVo.Shared;
 using JalnoVo.Client.Pages;
-using JalnoVo.Client.Pages.FormPagos;
 using Radzen.Blazor;
 using static JalnoVo.Client.Helpers.IJSExtensions;
 
@@ -765,9 +764,7 @@ namespace JalnoVo.Client.Pages.Welvilix
                 builder.AddAttribute(123, "Data", (System.Collections.IEnumerable)estadosProveedor);
                 builder.AddAttribute(124, "TextProperty", "NombreEstadoProveedor");
                 builder.AddAttribute(125, "ValueProperty", "CodigoEstadoProveedorSS");
-                // SelectedItemChanged is passed as a plain Action, so ValorEstadoCambiado runs
-                // without the component re-rendering automatically.
-                builder.AddAttribute(126, "SelectedItemChanged", new Action<object>(args => ValorEstadoCambiado()));
+                builder.AddAttribute(126, "SelectedItemChanged", EventCallback.Factory.Create<object>(this, args => ValorEstadoCambiado()));
                 builder.AddAttribute(127, "Style", "width:100%");
                 builder.AddAttribute(128, "Value", (object)estadoSelProveedor);
                 builder.AddAttribute(129, "ValueChanged", EventCallback.Factory.Create<string>(this, value => estadoSelProveedor = value));

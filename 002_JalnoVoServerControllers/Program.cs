@@ -1,0 +1,46 @@
+using JalnoVo.Shared;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Identity;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+
+namespace JalnoVo.Server
+{
+    public class Program
+    {
+        public static void Main(string[] args)
+        {
+            var builder = WebApplication.CreateBuilder(args);
+            // Sirve el cliente Blazor desde la salida del build también fuera de Development.
+            builder.WebHost.UseStaticWebAssets();
+
+            // La misma cadena de conexión que arma CuentasController con config.ini ([CONN] + [BD] auth).
+            var configuracion = new Inifile("config.ini", ";");
+            var conexion = "Data Source = " + configuracion.mostrar("CONN", "servidor") + "; Failover Partner=" + configuracion.mostrar("CONN", "cluster")
+                + "; Initial Catalog = " + configuracion.mostrar("BD", "auth") + "; User Id=" + configuracion.mostrar("CONN", "usuario")
+                + "; Password=" + configuracion.mostrar("CONN", "contrasena") + "; Encrypt=False; Integrated Security=False";
+
+            builder.Services.AddControllers();
+            builder.Services.AddDbContext<ApplicationDbContext>(options => options.UseSqlServer(conexion));
+            builder.Services.AddIdentity<Usuario, IdentityRole>()
+                .AddEntityFrameworkStores<ApplicationDbContext>()
+                .AddDefaultTokenProviders();
+
+            var app = builder.Build();
+
+            if (app.Environment.IsDevelopment())
+            {
+                app.UseWebAssemblyDebugging();
+            }
+            app.UseBlazorFrameworkFiles();
+            app.UseStaticFiles();
+            app.UseRouting();
+            app.MapControllers();
+            app.MapFallbackToFile("index.html");
+
+            app.Run();
+        }
+    }
+}
