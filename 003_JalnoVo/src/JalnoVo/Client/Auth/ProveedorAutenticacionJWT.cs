@@ -62,8 +62,7 @@ namespace JalnoVo.Client.Auth
             {
                 foreach (var propiedad in json.RootElement.EnumerateObject())
                 {
-                    // El servidor pone ClaimTypes.Name; en el token queda como "unique_name".
-                    var tipo = propiedad.Name == "unique_name" ? ClaimTypes.Name : propiedad.Name;
+                    var tipo = propiedad.Name;
                     var valores = propiedad.Value.ValueKind == JsonValueKind.Array
                         ? propiedad.Value.EnumerateArray().Select(v => v.ToString()).Distinct()
                         : new[] { propiedad.Value.ToString() };

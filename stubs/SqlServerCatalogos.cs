@@ -1,0 +1,233 @@
+// Stand-in de SQL Server, parte de datos: los catálogos son bases SQLite (Microsoft.Data.Sqlite), una por
+// catálogo, en la carpeta de datos (fuera de git). Se crean desde database/*.sql y stubs/sunsystems/*.sql
+// (lotes separados por GO; "USE [Catalogo]" elige el catálogo) cuando faltan. Los CREATE PROCEDURE se
+// guardan y se ejecutan para "exec nombre @a,@b" con los valores ligados por posición a los nombres declarados.
+//
+// Reescrituras de T-SQL a SQLite (solo las que este proyecto envía):
+//   Catalogo.dbo.Tabla / [Catalogo].[dbo].[Tabla] -> [Catalogo].Tabla (o main.Tabla para el catálogo del login);
+//   dbo.Tabla -> Tabla
+//   SELECT TOP(n) ... / TOP n           -> SELECT ... LIMIT n            (EF Core: TOP(1), TOP(2))
+//   N'texto'                            -> 'texto'
+//   SET NOCOUNT ON|OFF; SET IMPLICIT_TRANSACTIONS OFF;  -> se omiten
+//   UPDATE/DELETE ... OUTPUT 1 WHERE ...             -> ... WHERE ... RETURNING 1  (EF Core)
+//   INSERT ... OUTPUT INSERTED.[c] VALUES (...)      -> ... VALUES (...) RETURNING [c]
+//   isnull( -> ifnull(      getdate() -> datetime('now','localtime')      len( -> length(
+//   @param + '...'  -> @param || '...'  (el "like @tipo + '-%'" de ProveedorController)
+//   En scripts: int IDENTITY(1,1) -> INTEGER; (max) se quita; CLUSTERED/NONCLUSTERED se quitan;
+//   los lotes con CREATE DATABASE se omiten.
+using Microsoft.Data.Sqlite;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+
+namespace JalnoVo.Stubs
+{
+    public class Procedimiento
+    {
+        public string Nombre;
+        public List<string> Parametros = new List<string>();
+        public string Cuerpo;
+    }
+
+    public class SqlServerCatalogos
+    {
+        private readonly string carpetaDatos;
+        private readonly Dictionary<string, string> archivos = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, Dictionary<string, Procedimiento>> procedimientos = new Dictionary<string, Dictionary<string, Procedimiento>>(StringComparer.OrdinalIgnoreCase);
+
+        public SqlServerCatalogos(string raiz, string carpetaDatos)
+        {
+            this.carpetaDatos = carpetaDatos;
+            Directory.CreateDirectory(carpetaDatos);
+            var scripts = new List<string>();
+            foreach (var carpeta in new[] { Path.Combine(raiz, "database"), Path.Combine(raiz, "stubs", "sunsystems") })
+            {
+                if (Directory.Exists(carpeta)) scripts.AddRange(Directory.GetFiles(carpeta, "*.sql").OrderBy(a => a, StringComparer.Ordinal));
+            }
+            // Los catálogos que ya existen en disco no se vuelven a llenar.
+            var lotesPorCatalogo = new List<KeyValuePair<string, string>>();
+            foreach (var script in scripts)
+            {
+                string catalogo = null;
+                foreach (var lote in Regex.Split(File.ReadAllText(script), @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
+                {
+                    var uso = Regex.Match(lote, @"^\s*USE\s+\[?([^\]\s;]+)\]?\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Multiline);
+                    if (uso.Success)
+                    {
+                        catalogo = uso.Groups[1].Value;
+                        if (!archivos.ContainsKey(catalogo)) archivos[catalogo] = Path.Combine(carpetaDatos, catalogo + ".db");
+                        continue;
+                    }
+                    if (catalogo == null || string.IsNullOrWhiteSpace(lote) || Regex.IsMatch(lote, @"CREATE\s+DATABASE", RegexOptions.IgnoreCase)) continue;
+                    lotesPorCatalogo.Add(new KeyValuePair<string, string>(catalogo, lote));
+                }
+            }
+            var nuevos = new HashSet<string>(archivos.Where(a => !File.Exists(a.Value)).Select(a => a.Key), StringComparer.OrdinalIgnoreCase);
+            try
+            {
+                Crear(lotesPorCatalogo, nuevos);
+            }
+            catch
+            {
+                // Un catálogo a medio crear se borra, para crearlo de nuevo en el próximo inicio.
+                SqliteConnection.ClearAllPools();
+                foreach (var catalogo in nuevos) File.Delete(archivos[catalogo]);
+                throw;
+            }
+        }
+
+        private void Crear(List<KeyValuePair<string, string>> lotesPorCatalogo, HashSet<string> nuevos)
+        {
+            foreach (var par in lotesPorCatalogo)
+            {
+                var proc = LeerProcedimiento(par.Value);
+                if (proc != null)
+                {
+                    if (!procedimientos.ContainsKey(par.Key)) procedimientos[par.Key] = new Dictionary<string, Procedimiento>(StringComparer.OrdinalIgnoreCase);
+                    procedimientos[par.Key][proc.Nombre] = proc;
+                }
+                else if (nuevos.Contains(par.Key))
+                {
+                    using (var conexion = Abrir(par.Key))
+                    using (var comando = conexion.CreateCommand())
+                    {
+                        comando.CommandText = ReescribirScript(Reescribir(par.Value, par.Key));
+                        comando.ExecuteNonQuery();
+                    }
+                }
+            }
+            foreach (var catalogo in nuevos)
+            {
+                using (Abrir(catalogo)) { }
+            }
+        }
+
+        public IEnumerable<string> Catalogos => archivos.Keys;
+
+        public bool Existe(string catalogo) => archivos.ContainsKey(catalogo);
+
+        /// <summary>Abre el catálogo como main y adjunta los demás con su nombre.</summary>
+        public SqliteConnection Abrir(string catalogo)
+        {
+            var archivo = catalogo != null && archivos.ContainsKey(catalogo) ? archivos[catalogo] : ":memory:";
+            var conexion = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = archivo, Pooling = false, DefaultTimeout = 30 }.ToString());
+            conexion.Open();
+            using (var comando = conexion.CreateCommand())
+            {
+                var sql = new StringBuilder("PRAGMA journal_mode=WAL;");
+                foreach (var otro in archivos.Where(a => !string.Equals(a.Key, catalogo, StringComparison.OrdinalIgnoreCase)))
+                {
+                    sql.Append("ATTACH DATABASE '").Append(otro.Value.Replace("'", "''")).Append("' AS [").Append(otro.Key).Append("];");
+                }
+                comando.CommandText = sql.ToString();
+                comando.ExecuteNonQuery();
+            }
+            return conexion;
+        }
+
+        public Procedimiento BuscarProcedimiento(string catalogo, string nombre)
+        {
+            Dictionary<string, Procedimiento> lista;
+            Procedimiento proc;
+            if (catalogo != null && procedimientos.TryGetValue(catalogo, out lista) && lista.TryGetValue(nombre, out proc)) return proc;
+            return null;
+        }
+
+        private static Procedimiento LeerProcedimiento(string lote)
+        {
+            lote = Regex.Replace(lote, @"^\s*--.*$", "", RegexOptions.Multiline);
+            var m = Regex.Match(lote, @"^\s*CREATE\s+(?:OR\s+ALTER\s+)?PROC(?:EDURE)?\s+(?:\[?dbo\]?\.)?\[?(\w+)\]?\s*\(?(.*?)\)?\s*\bAS\b(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            if (!m.Success) return null;
+            var proc = new Procedimiento { Nombre = m.Groups[1].Value };
+            foreach (Match p in Regex.Matches(m.Groups[2].Value, @"@\w+"))
+            {
+                proc.Parametros.Add(p.Value);
+            }
+            var cuerpo = m.Groups[3].Value.Trim();
+            var bloque = Regex.Match(cuerpo, @"^BEGIN\b(.*)\bEND\s*;?$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            proc.Cuerpo = bloque.Success ? bloque.Groups[1].Value : cuerpo;
+            return proc;
+        }
+
+        private static string ReescribirScript(string sql)
+        {
+            sql = Regex.Replace(sql, @"\bint\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)", "INTEGER", RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"\(\s*max\s*\)", "", RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"\b(NON)?CLUSTERED\b", "", RegexOptions.IgnoreCase);
+            return sql;
+        }
+
+        /// <summary>Divide en sentencias por ';' fuera de cadenas y corchetes.</summary>
+        public static List<string> Sentencias(string sql)
+        {
+            var lista = new List<string>();
+            var actual = new StringBuilder();
+            char cierre = '\0';
+            for (int i = 0; i < sql.Length; i++)
+            {
+                char c = sql[i];
+                if (cierre != '\0')
+                {
+                    if (c == cierre) cierre = '\0';
+                }
+                else if (c == '\'') cierre = '\'';
+                else if (c == '[') cierre = ']';
+                else if (c == '"') cierre = '"';
+                else if (c == '-' && i + 1 < sql.Length && sql[i + 1] == '-')
+                {
+                    while (i < sql.Length && sql[i] != '\n') i++;
+                    actual.Append('\n');
+                    continue;
+                }
+                else if (c == ';')
+                {
+                    if (actual.ToString().Trim().Length > 0) lista.Add(actual.ToString().Trim());
+                    actual.Clear();
+                    continue;
+                }
+                actual.Append(c);
+            }
+            if (actual.ToString().Trim().Length > 0) lista.Add(actual.ToString().Trim());
+            return lista;
+        }
+
+        /// <summary>Reescribe una sentencia (o un lote) de T-SQL a SQLite; null si se omite.</summary>
+        public static string Reescribir(string sql, string catalogoActual)
+        {
+            sql = Regex.Replace(sql, @"(\[[^\]]+\]|\b\w+)\s*\.\s*(?:\[dbo\]|\bdbo)\s*\.", m =>
+            {
+                var catalogo = m.Groups[1].Value.Trim('[', ']');
+                return string.Equals(catalogo, catalogoActual, StringComparison.OrdinalIgnoreCase) ? "main." : "[" + catalogo + "].";
+            }, RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"(?<![\w\].])(?:\[dbo\]|dbo)\s*\.", "", RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"(?<![\w'])N'", "'");
+            sql = Regex.Replace(sql, @"\bisnull\s*\(", "ifnull(", RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"\bgetdate\s*\(\s*\)", "datetime('now','localtime')", RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"\blen\s*\(", "length(", RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"(@\w+)\s*\+\s*'", "$1 || '");
+            return sql;
+        }
+
+        /// <summary>Reescrituras propias de una sola sentencia (TOP, OUTPUT, SET).</summary>
+        public static string ReescribirSentencia(string sentencia)
+        {
+            if (Regex.IsMatch(sentencia, @"^SET\s+(NOCOUNT|IMPLICIT_TRANSACTIONS|ANSI_\w+|QUOTED_IDENTIFIER|XACT_ABORT)\b", RegexOptions.IgnoreCase)) return null;
+            var top = Regex.Match(sentencia, @"^(SELECT\s+(?:DISTINCT\s+)?)TOP\s*(?:\(\s*([\w@]+)\s*\)|([\w@]+))\s*", RegexOptions.IgnoreCase);
+            if (top.Success)
+            {
+                var n = top.Groups[2].Success ? top.Groups[2].Value : top.Groups[3].Value;
+                sentencia = top.Groups[1].Value + sentencia.Substring(top.Length) + " LIMIT " + n;
+            }
+            var salida = Regex.Match(sentencia, @"\sOUTPUT\s+(.+?)\s+(?=VALUES\b|WHERE\b|SELECT\b|DEFAULT\b)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            if (salida.Success)
+            {
+                var columnas = Regex.Replace(salida.Groups[1].Value, @"\b(INSERTED|DELETED)\.", "", RegexOptions.IgnoreCase);
+                sentencia = sentencia.Remove(salida.Index, salida.Length).Insert(salida.Index, " ") + " RETURNING " + columnas;
+            }
+            return sentencia;
+        }
+    }
+}
