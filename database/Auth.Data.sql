@@ -75,8 +75,9 @@ INSERT INTO AspNetRoles (Id, Name, NormalizedName, ConcurrencyStamp) VALUES
     ('4', 'Contabilidad', 'CONTABILIDAD', '4');
 -- Unidades: los códigos de las unidades de negocio del país, separados por ", ".
 INSERT INTO AspNetPaises (NombrePais, CodigoPais, Unidades) VALUES
-    ('Colombia', 'CO', 'FA1, CO1, NI1'),
-    ('Perú', 'PE', 'PE1');
+    ('Colombia', 'CO', 'FA1, CO1, CO2, CL1, NI1, MG1, MG2'),
+    ('Perú', 'PE', 'PE1'),
+    ('Ecuador', 'EC', 'EC1');
 GO
 -- Llamada HTTP al servicio de SunSystems Connect con automatización OLE (sp_OA*): Status 1 cuando el
 -- servicio responde bien, con su respuesta (el token); si no, 0 con el texto de la falla.

@@ -446,7 +446,8 @@ namespace JalnoVo.Stubs
                 var d = (declarado ?? "").ToLowerInvariant();
                 var c = new Columna();
                 var m = Regex.Match(d, @"\(\s*\d+\s*,\s*(\d+)\s*\)");
-                if (d == "integer" || d.Contains("bigint")) c.clase = "bigint";
+                // INTEGER (sin tipo declarado, o la clave que reemplaza a IDENTITY) es int mientras sus valores quepan.
+                if (d.Contains("bigint") || (d == "integer" && valores.Any(v => v is long && (long)v != (int)(long)v))) c.clase = "bigint";
                 else if (d.Contains("int")) c.clase = "int";
                 else if (d == "bit") c.clase = "bit";
                 else if (d.StartsWith("decimal") || d.StartsWith("numeric") || d.Contains("money")) { c.clase = "decimal"; c.escala = m.Success ? int.Parse(m.Groups[1].Value) : 4; }

@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Http.Json;
+using System.Security.Claims;
+using System.Threading;
+using System.Threading.Tasks;
+using JalnoVo.Client.Auth;
+using JalnoVo.Shared;
+using Microsoft.JSInterop;
+using Xunit;
+
+namespace JalnoVo.Tests
+{
+    [Collection("Servidor")]
+    public class CuentasTests
+    {
+        private readonly ServidorFixture s;
+        public CuentasTests(ServidorFixture s) { this.s = s; }
+
+        private async Task Registrar(string usuario, string password, string paises)
+        {
+            var ss = await s.Get<UserInfo>($"Cuentas/GetUsuarioSS?usuarioss={usuario}&passwordss={password}&metodo=crear");
+            var respuesta = await s.Http.PostAsJsonAsync("Cuentas/Crear", new UserInfo { UserName = usuario, Email = ss.Email, Password = password, NombreUsuario = ss.NombreUsuario, PaisUsuario = paises });
+            Assert.True(respuesta.IsSuccessStatusCode);
+        }
+
+        [Fact]
+        public async Task RegistroConPaisesYUsuarioDeSunSystems()
+        {
+            var paises = await s.Get<List<Pais>>("Cuentas/GetPaises");
+            Assert.Contains(paises, p => p.NombrePais == "Colombia" && p.Unidades.Contains("FA1"));
+            var ss = await s.Get<UserInfo>("Cuentas/GetUsuarioSS?usuarioss=ADMIN&passwordss=Admin.2026&metodo=crear");
+            Assert.Equal(1, ss.Status);
+            Assert.Equal("Administrador JalnoVo", ss.NombreUsuario);
+            Assert.Equal("admin@jalnovo.local", ss.Email);
+            await Registrar("ADMIN", "Admin.2026", "FA1, CO1");
+            var otraVez = await s.Get<UserInfo>("Cuentas/GetUsuarioSS?usuarioss=ADMIN&passwordss=Admin.2026&metodo=crear");
+            Assert.Equal("existe", otraVez.Respuesta);
+            var info = await s.Get<List<UserInfo>>("Cuentas/GetInfoUsuario?usuario=ADMIN");
+            Assert.Equal("FA1, CO1", Assert.Single(info).PaisUsuario);
+            Assert.Equal("admin@jalnovo.local", info[0].Email);
+        }
+
+        [Fact]
+        public async Task LasRespuestasDeSunSystemsQueLaPaginaDeIngresoDistingue()
+        {
+            Assert.Equal("vacio", (await s.Get<UserInfo>("Cuentas/GetUsuarioSS?usuarioss=NADIE&passwordss=x&metodo=login")).Respuesta);
+            Assert.Equal(1, (await s.Get<UserInfo>("Cuentas/GetUsuarioSS?usuarioss=BORRADO&passwordss=Borrado.3&metodo=login")).BorradoUsuario);
+            Assert.Equal(1, (await s.Get<UserInfo>("Cuentas/GetUsuarioSS?usuarioss=BLOQUEADO&passwordss=Bloqueado.4&metodo=login")).EstadoUsuario);
+            var errada = await s.Get<UserInfo>("Cuentas/GetUsuarioSS?usuarioss=JGOMEZ&passwordss=otra&metodo=login");
+            Assert.Equal(0, errada.Status);
+            Assert.Contains("invalid", errada.Respuesta);
+            var vacia = await s.Get<UserInfo>("Cuentas/GetUsuarioSS?usuarioss=JGOMEZ&passwordss=&metodo=login");
+            Assert.Equal(0, vacia.Status);
+        }
+
+        [Fact]
+        public async Task IngresoConTokenYSalida()
+        {
+            await Registrar("MPEREZ", "Compras.1", "PE1");
+            Assert.Equal(1, (await s.Get<UserInfo>("Cuentas/GetUsuarioSS?usuarioss=MPEREZ&passwordss=Compras.1&metodo=login")).Status);
+            var token = await s.Get<UserToken>("Cuentas/Login?user=MPEREZ&password=Compras.1");
+            Assert.NotEqual("400", token.Token);
+
+            var proveedor = new ProveedorAutenticacionJWT(new LocalStorage());
+            await proveedor.Login(token.Token);
+            var estado = await proveedor.GetAuthenticationStateAsync();
+            Assert.True(estado.User.Identity.IsAuthenticated);
+            Assert.Equal("MPEREZ", estado.User.Identity.Name);
+            await proveedor.Logout();
+            Assert.False((await proveedor.GetAuthenticationStateAsync()).User.Identity.IsAuthenticated);
+            Assert.Equal("400", (await s.Get<UserToken>("Cuentas/Login?user=MPEREZ&password=mala")).Token);
+        }
+
+        [Fact]
+        public void UnTokenVencidoOMalFormadoEsAnonimo()
+        {
+            var proveedor = new ProveedorAutenticacionJWT(new LocalStorage());
+            var vencido = "x." + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("{\"" + ClaimTypes.Name + "\":\"A\",\"exp\":1000}")).TrimEnd('=') + ".y";
+            Assert.False(proveedor.ConstruirAuthenticationState(vencido).User.Identity.IsAuthenticated);
+            Assert.False(proveedor.ConstruirAuthenticationState("basura").User.Identity.IsAuthenticated);
+            Assert.False(proveedor.ConstruirAuthenticationState(null).User.Identity.IsAuthenticated);
+        }
+
+        [Fact]
+        public async Task CambioDePassword()
+        {
+            await Registrar("JGOMEZ", "Tesoreria.2", "CO1");
+            Assert.Equal("404", (await s.Get<UserToken>("Cuentas/CambioPassword?user=NADIE&password=Nueva.123")).Token);
+            Assert.Equal("400", (await s.Get<UserToken>("Cuentas/CambioPassword?user=JGOMEZ&password=corta")).Token);
+            Assert.Equal("200", (await s.Get<UserToken>("Cuentas/CambioPassword?user=JGOMEZ&password=Nueva.123")).Token);
+            Assert.Equal("400", (await s.Get<UserToken>("Cuentas/Login?user=JGOMEZ&password=Tesoreria.2")).Token);
+            Assert.NotEqual("400", (await s.Get<UserToken>("Cuentas/Login?user=JGOMEZ&password=Nueva.123")).Token);
+        }
+
+        /// <summary>El localStorage del navegador, para el proveedor de autenticación del cliente.</summary>
+        private sealed class LocalStorage : IJSRuntime
+        {
+            private readonly Dictionary<string, string> datos = new Dictionary<string, string>();
+
+            public ValueTask<TValue> InvokeAsync<TValue>(string identifier, object[] args)
+            {
+                object resultado = null;
+                if (identifier == "localStorage.setItem") datos[(string)args[0]] = (string)args[1];
+                else if (identifier == "localStorage.removeItem") datos.Remove((string)args[0]);
+                else if (identifier == "localStorage.getItem") resultado = datos.TryGetValue((string)args[0], out var v) ? v : null;
+                return new ValueTask<TValue>((TValue)resultado);
+            }
+
+            public ValueTask<TValue> InvokeAsync<TValue>(string identifier, CancellationToken cancellationToken, object[] args) => InvokeAsync<TValue>(identifier, args);
+        }
+    }
+}
