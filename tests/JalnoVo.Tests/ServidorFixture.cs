@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net.Http;
 using System.Net.Http.Json;
+using System.Threading;
 using System.Threading.Tasks;
 using JalnoVo.Stubs;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -19,9 +20,17 @@ namespace JalnoVo.Tests
         public readonly StandIns StandIns;
         public readonly WebApplicationFactory<JalnoVo.Server.Program> Fabrica;
         public readonly HttpClient Http;
+        private readonly FileStream bloqueo;
 
         public ServidorFixture()
         {
+            // Los puertos de config.ini son fijos (el SMTP en 465): una sola corrida a la vez en esta máquina.
+            var limite = DateTime.UtcNow.AddMinutes(20);
+            while (bloqueo == null)
+            {
+                try { bloqueo = new FileStream(Path.Combine(Path.GetTempPath(), "jalnovo-puertos.lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None); }
+                catch (IOException) when (DateTime.UtcNow < limite) { Thread.Sleep(1000); }
+            }
             Raiz = StandIns.BuscarRaiz(AppContext.BaseDirectory);
             StandIns = StandIns.Iniciar(Raiz, Path.Combine(Path.GetTempPath(), "jalnovo-pruebas-" + Guid.NewGuid().ToString("N")));
             // Los controladores leen config.ini de la carpeta de trabajo, como cuando el servidor corre desde su carpeta.
@@ -39,6 +48,7 @@ namespace JalnoVo.Tests
             Http.Dispose();
             Fabrica.Dispose();
             StandIns.Dispose();
+            bloqueo.Dispose();
         }
     }
 
