@@ -17,7 +17,7 @@ namespace JalnoVo.Client
             builder.RootComponents.Add<App>("#app");
 
             builder.Services.AddScoped(sp => new HttpClient { BaseAddress = new Uri(builder.HostEnvironment.BaseAddress) });
-            builder.Services.AddScoped<DialogService>();
+            builder.Services.AddRadzenComponents();
             builder.Services.AddAuthorizationCore();
             builder.Services.AddScoped<ProveedorAutenticacionJWT>();
             builder.Services.AddScoped<AuthenticationStateProvider>(sp => sp.GetRequiredService<ProveedorAutenticacionJWT>());
