@@ -4,7 +4,9 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.FileProviders;
 using Microsoft.Extensions.Hosting;
+using System.IO;
 
 namespace JalnoVo.Server
 {
@@ -36,6 +38,10 @@ namespace JalnoVo.Server
             }
             app.UseBlazorFrameworkFiles();
             app.UseStaticFiles();
+            // Los archivos de los proveedores que guarda UploadController ([ARCHIVOS] carpeta), en /archivos.
+            var carpetaArchivos = Path.GetFullPath(configuracion.mostrar("ARCHIVOS", "carpeta"));
+            Directory.CreateDirectory(carpetaArchivos);
+            app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(carpetaArchivos), RequestPath = "/archivos", ServeUnknownFileTypes = true, DefaultContentType = "application/octet-stream" });
             app.UseRouting();
             app.MapControllers();
             app.MapFallbackToFile("index.html");
