@@ -13,6 +13,8 @@
 //   INSERT ... OUTPUT INSERTED.[c] VALUES (...)      -> ... VALUES (...) RETURNING [c]
 //   isnull( -> ifnull(      getdate() -> datetime('now','localtime')      len( -> length(
 //   @param + '...'  -> @param || '...'  (el "like @tipo + '-%'" de ProveedorController)
+//   STRING_AGG(x, s) WITHIN GROUP (ORDER BY o)  -> string_agg(x, s ORDER BY o)   (argumentos sin paréntesis)
+//   Funciones de T-SQL que SQLite no tiene, registradas en cada conexión: replicate(s, n), left(s, n), right(s, n).
 //   En scripts: int IDENTITY(1,1) -> INTEGER; (max) se quita; CLUSTERED/NONCLUSTERED se quitan;
 //   los lotes con CREATE DATABASE se omiten.
 using Microsoft.Data.Sqlite;
@@ -115,6 +117,9 @@ namespace JalnoVo.Stubs
             var archivo = catalogo != null && archivos.ContainsKey(catalogo) ? archivos[catalogo] : ":memory:";
             var conexion = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = archivo, Pooling = false, DefaultTimeout = 30 }.ToString());
             conexion.Open();
+            conexion.CreateFunction("replicate", (string s, long? n) => s == null || n == null ? null : string.Concat(Enumerable.Repeat(s, (int)Math.Max(0, n.Value))));
+            conexion.CreateFunction("left", (string s, long? n) => s == null || n == null ? null : s.Substring(0, (int)Math.Min(s.Length, Math.Max(0, n.Value))));
+            conexion.CreateFunction("right", (string s, long? n) => s == null || n == null ? null : s.Substring(s.Length - (int)Math.Min(s.Length, Math.Max(0, n.Value))));
             using (var comando = conexion.CreateCommand())
             {
                 var sql = new StringBuilder("PRAGMA journal_mode=WAL;");
@@ -208,6 +213,7 @@ namespace JalnoVo.Stubs
             sql = Regex.Replace(sql, @"\bgetdate\s*\(\s*\)", "datetime('now','localtime')", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"\blen\s*\(", "length(", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"(@\w+)\s*\+\s*'", "$1 || '");
+            sql = Regex.Replace(sql, @"\bSTRING_AGG\s*\(([^()]*)\)\s*WITHIN\s+GROUP\s*\(\s*(ORDER\s+BY\s+[^()]*?)\s*\)", "string_agg($1 $2)", RegexOptions.IgnoreCase);
             return sql;
         }
 

@@ -448,6 +448,8 @@ namespace JalnoVo.Stubs
                 var m = Regex.Match(d, @"\(\s*\d+\s*,\s*(\d+)\s*\)");
                 // INTEGER (sin tipo declarado, o la clave que reemplaza a IDENTITY) es int mientras sus valores quepan.
                 if (d.Contains("bigint") || (d == "integer" && valores.Any(v => v is long && (long)v != (int)(long)v))) c.clase = "bigint";
+                // Una expresión cuya primera fila es entera y otra es real (p. ej. sum de decimales) es float.
+                else if (d == "integer" && valores.Any(v => v is double)) c.clase = "float";
                 else if (d.Contains("int")) c.clase = "int";
                 else if (d == "bit") c.clase = "bit";
                 else if (d.StartsWith("decimal") || d.StartsWith("numeric") || d.Contains("money")) { c.clase = "decimal"; c.escala = m.Success ? int.Parse(m.Groups[1].Value) : 4; }
