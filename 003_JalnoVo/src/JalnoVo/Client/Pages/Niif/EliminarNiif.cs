@@ -244,8 +244,6 @@ namespace JalnoVo.Client.Pages.Niif
             // The choices are the distinct JRNAL_NO values of the loaded movements, so a journal
             // with several lines appears once.
             builder.AddAttribute(14, "Data", movimientosNiif.Select(o => o.JRNAL_NO).Distinct());
-            builder.AddAttribute(15, "ValueProperty", "JRNAL_NO");
-            builder.AddAttribute(16, "TextProperty", "JRNAL_NO");
             // While the switch is off, 'disabled' stays true and both range dropdowns are locked.
             // That is the all-journals mode.
             builder.AddAttribute(17, "Disabled", disabled);
@@ -262,8 +260,6 @@ namespace JalnoVo.Client.Pages.Niif
             builder.AddAttribute(25, "Placeholder", "");
             builder.AddAttribute(26, "AllowFiltering", true);
             builder.AddAttribute(27, "Data", movimientosNiif.Select(o => o.JRNAL_NO).Distinct());
-            builder.AddAttribute(28, "ValueProperty", "JRNAL_NO");
-            builder.AddAttribute(29, "TextProperty", "JRNAL_NO");
             builder.AddAttribute(30, "Disabled", disabled);
             builder.AddAttribute(31, "AllowClear", true);
             builder.AddAttribute(32, "Value", (object)valorDiarioFinal);

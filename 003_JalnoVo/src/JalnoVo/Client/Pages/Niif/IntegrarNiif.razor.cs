@@ -242,11 +242,7 @@ namespace JalnoVo.Client.Pages.Niif
             builder.AddAttribute(114, "Placeholder", "");
             builder.AddAttribute(115, "AllowFiltering", true);
             // Duplicate journal numbers are removed because one journal can have many entry lines.
-            // The data is a list of ints, so the named ValueProperty and TextProperty have no
-            // matching member on the items.
             builder.AddAttribute(116, "Data", movimientosColgap.Select(o => o.JRNAL_NO).Distinct());
-            builder.AddAttribute(117, "ValueProperty", "JRNAL_NO");
-            builder.AddAttribute(118, "TextProperty", "JRNAL_NO");
             builder.AddAttribute(119, "Disabled", disabled);
             builder.AddAttribute(120, "AllowClear", true);
             builder.AddAttribute(121, "Value", valorDiarioInicial);
@@ -261,8 +257,6 @@ namespace JalnoVo.Client.Pages.Niif
             builder.AddAttribute(128, "Placeholder", "");
             builder.AddAttribute(129, "AllowFiltering", true);
             builder.AddAttribute(130, "Data", movimientosColgap.Select(o => o.JRNAL_NO).Distinct());
-            builder.AddAttribute(131, "ValueProperty", "JRNAL_NO");
-            builder.AddAttribute(132, "TextProperty", "JRNAL_NO");
             builder.AddAttribute(133, "Disabled", disabled);
             builder.AddAttribute(134, "AllowClear", true);
             builder.AddAttribute(135, "Value", valorDiarioFinal);
