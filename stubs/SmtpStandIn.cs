@@ -5,7 +5,8 @@
 // válido desde ayer por 5 años), creado la primera vez y guardado en <carpeta>/../smtp-standin.pfx
 // para que sea el mismo entre ejecuciones. Para que MailKit lo acepte con su validación por defecto,
 // Start() pone su parte pública en el almacén X509 Root del usuario actual (en Linux,
-// ~/.dotnet/corefx/cryptography/x509stores/root), si no está ya.
+// ~/.dotnet/corefx/cryptography/x509stores/root), si no está ya, y quita de ahí los de otras carpetas de
+// datos (mismo sujeto): con varios del mismo sujeto la cadena de .NET en Linux no lo reconoce.
 using System;
 using System.Buffers;
 using System.IO;
@@ -120,6 +121,11 @@ namespace JalnoVo.Stubs
             using (X509Store raiz = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
             {
                 raiz.Open(OpenFlags.ReadWrite);
+                // Otro certificado con el mismo sujeto (de otra carpeta de datos) hace que la cadena no halle este: se quita.
+                foreach (X509Certificate2 viejo in raiz.Certificates.Find(X509FindType.FindBySubjectDistinguishedName, certificado.Subject, false))
+                {
+                    if (viejo.Thumbprint != certificado.Thumbprint) raiz.Remove(viejo);
+                }
                 if (raiz.Certificates.Find(X509FindType.FindByThumbprint, certificado.Thumbprint, false).Count == 0)
                 {
                     raiz.Add(X509CertificateLoader.LoadCertificate(certificado.RawData)); // solo la parte pública

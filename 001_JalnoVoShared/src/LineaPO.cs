@@ -201,6 +201,13 @@ namespace JalnoVo.Shared
 
         public string CENTRO_OPERATIVO { get; set; }
 
+        /// <summary>
+        /// GetLineaPOId names these two columns without the underscore; Dapper fills the two above through them.
+        /// </summary>
+        public string CENTRORESPONSABILIDAD { set { CENTRO_RESPONSABILIDAD = value; } }
+
+        public string CENTROOPERATIVO { set { CENTRO_OPERATIVO = value; } }
+
         public string PRESIDENCIA { get; set; }
 
         public string ESTADO { get; set; }
