@@ -13,6 +13,15 @@
 //   INSERT ... OUTPUT INSERTED.[c] VALUES (...)      -> ... VALUES (...) RETURNING [c]
 //   isnull( -> ifnull(      getdate() -> datetime('now','localtime')      len( -> length(
 //   @param + '...'  -> @param || '...'  (el "like @tipo + '-%'" de ProveedorController)
+//   sys.databases                       -> (SELECT name FROM pragma_database_list): los catálogos adjuntos y el
+//                                          del login ("main" lleva su nombre; sin catálogo, master)
+//   [Cat].INFORMATION_SCHEMA.TABLES / INFORMATION_SCHEMA.TABLES (del catálogo del login)
+//                                       -> (SELECT TABLE_CATALOG, 'dbo' TABLE_SCHEMA, TABLE_NAME, TABLE_TYPE
+//                                          FROM [Cat].sqlite_master)
+//   [Cat].INFORMATION_SCHEMA.COLUMNS    -> (SELECT TABLE_CATALOG, TABLE_SCHEMA, TABLE_NAME, COLUMN_NAME,
+//                                          ORDINAL_POSITION FROM [Cat].sqlite_master, pragma_table_info)
+//   ALTER TABLE t NOCHECK|CHECK CONSTRAINT ALL -> se omite: SQLite no apaga restricciones por tabla, y las
+//                                          tablas del ERP de stubs/sunsystems no tienen claves foráneas ni CHECK
 //   En scripts: int IDENTITY(1,1) -> INTEGER; (max) se quita; CLUSTERED/NONCLUSTERED se quitan;
 //   los lotes con CREATE DATABASE se omiten.
 using Microsoft.Data.Sqlite;
@@ -197,6 +206,21 @@ namespace JalnoVo.Stubs
         /// <summary>Reescribe una sentencia (o un lote) de T-SQL a SQLite; null si se omite.</summary>
         public static string Reescribir(string sql, string catalogoActual)
         {
+            sql = Regex.Replace(sql, @"\bsys\s*\.\s*databases\b", m =>
+                "(SELECT CASE name WHEN 'main' THEN '" + catalogoActual.Replace("'", "''") + "' ELSE name END AS name FROM pragma_database_list WHERE name <> 'temp')",
+                RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"(?:(\[[^\]]+\]|\b\w+)\s*\.\s*)?\bINFORMATION_SCHEMA\s*\.\s*(TABLES|COLUMNS)\b", m =>
+            {
+                var catalogo = m.Groups[1].Success ? m.Groups[1].Value.Trim('[', ']') : catalogoActual;
+                var esquema = string.Equals(catalogo, catalogoActual, StringComparison.OrdinalIgnoreCase) ? "main" : catalogo;
+                var texto = "'" + catalogo.Replace("'", "''") + "' AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, ";
+                var maestra = "[" + esquema + "].sqlite_master";
+                return string.Equals(m.Groups[2].Value, "TABLES", StringComparison.OrdinalIgnoreCase)
+                    ? "(SELECT " + texto + "name AS TABLE_NAME, CASE type WHEN 'view' THEN 'VIEW' ELSE 'BASE TABLE' END AS TABLE_TYPE FROM " + maestra
+                        + " WHERE type IN ('table', 'view') AND name NOT LIKE 'sqlite!_%' ESCAPE '!')"
+                    : "(SELECT " + texto + "m.name AS TABLE_NAME, c.name AS COLUMN_NAME, c.cid + 1 AS ORDINAL_POSITION FROM " + maestra
+                        + " AS m, pragma_table_info(m.name, '" + esquema.Replace("'", "''") + "') AS c WHERE m.type IN ('table', 'view'))";
+            }, RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"(\[[^\]]+\]|\b\w+)\s*\.\s*(?:\[dbo\]|\bdbo)\s*\.", m =>
             {
                 var catalogo = m.Groups[1].Value.Trim('[', ']');
@@ -215,6 +239,7 @@ namespace JalnoVo.Stubs
         public static string ReescribirSentencia(string sentencia)
         {
             if (Regex.IsMatch(sentencia, @"^SET\s+(NOCOUNT|IMPLICIT_TRANSACTIONS|ANSI_\w+|QUOTED_IDENTIFIER|XACT_ABORT)\b", RegexOptions.IgnoreCase)) return null;
+            if (Regex.IsMatch(sentencia, @"^ALTER\s+TABLE\s+.+\s(NO)?CHECK\s+CONSTRAINT\s+ALL$", RegexOptions.IgnoreCase | RegexOptions.Singleline)) return null;
             var top = Regex.Match(sentencia, @"^(SELECT\s+(?:DISTINCT\s+)?)TOP\s*(?:\(\s*([\w@]+)\s*\)|([\w@]+))\s*", RegexOptions.IgnoreCase);
             if (top.Success)
             {

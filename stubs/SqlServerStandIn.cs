@@ -369,7 +369,8 @@ namespace JalnoVo.Stubs
                     {
                         if (lector.FieldCount == 0)
                         {
-                            t.Done(token, 0x11, Math.Max(0, lector.RecordsAffected));
+                            // Con CurCmd de INSERT (0xC3): SqlClient no cuenta las filas de un DONE de SELECT.
+                            t.Done(token, 0x11, Math.Max(0, lector.RecordsAffected), 0xC3);
                             return;
                         }
                         var r = new Resultado();
@@ -655,9 +656,9 @@ namespace JalnoVo.Stubs
             public void BVarchar(string v) { B((byte)v.Length); Bytes(Encoding.Unicode.GetBytes(v)); }
             public void UsVarchar(string v) { U16(v.Length); Bytes(Encoding.Unicode.GetBytes(v)); }
 
-            public void Done(byte token, int estado, long filas)
+            public void Done(byte token, int estado, long filas, int comando = 0xC1)
             {
-                B(token); U16(estado); U16(0xC1); Bytes(BitConverter.GetBytes(filas));
+                B(token); U16(estado); U16(comando); Bytes(BitConverter.GetBytes(filas));
             }
 
             public void Error(int numero, byte clase, string texto)

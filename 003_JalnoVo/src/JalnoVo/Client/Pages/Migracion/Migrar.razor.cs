@@ -659,7 +659,6 @@ namespace JalnoVo.Client.Pages.Migracion
                 mensaje = "Eliminando Restricciones en Movimientos... Espere";
                 resultado.Clear();
                 valor = 0;
-                string mn = validaCopia.Mensaje;
                 // Every movement table's constraints are handled in a first full pass, before any
                 // bulk copy starts in the second pass.
                 foreach (var item in ctablasBasesDatosOrigenMovimientos)
@@ -670,18 +669,18 @@ namespace JalnoVo.Client.Pages.Migracion
                     tabla = item.name.Substring(item.name.IndexOf("_") + 1);
                     await Restricciones(baseDestino, "dbo", unidadCodeDestino, tabla, "movimiento");
                 }
-                // Copies run one table at a time. The stopwatch is started and stopped around each
-                // copy without being reset, so the time shown and recorded is cumulative across
-                // all tables so far.
+                // Copies run one table at a time. The stopwatch is restarted around each copy, so
+                // the time shown and recorded is that table's own.
                 foreach (var item in ctablasBasesDatosOrigenMovimientos)
                 {
                     mensaje = "Migrando Movimientos... Espere";
-                    timeMeasure.Start();
+                    timeMeasure.Restart();
                     await copia(item.name);
                     timeMeasure.Stop();
+                    string mn = validaCopia.Mensaje;
                     // The null check on validaCopia comes after its Mensaje has already been read,
-                    // so a null result fails on the first comparison. mn starts as the message
-                    // from before the loop and only changes to "OK" for a blank message.
+                    // so a null result fails on the line above. mn is this table's message, and
+                    // changes to "OK" for a blank message.
                     if (validaCopia.Mensaje == "" || validaCopia.Mensaje == " " || validaCopia == null)
                     {
                         mn = "OK";
