@@ -67,7 +67,7 @@ INSERT INTO UsuariosProceso (IdUsuarioProceso, NombreUsuarioProceso, CorreoUsuar
     (5, 'Administrador JalnoVo', 'admin@jalnovo.local', 4);
 GO
 -- Proveedores de la unidad, con su estado, su vigencia (yyyy-MM-dd) y el estado para compras.
--- Una consulta por unidad que tiene tablas de proveedores en el ERP (hoy EC1; otra se agrega con UNION ALL).
+-- Una consulta por unidad que tiene tablas de proveedores en el ERP (EC1 y FA1; otra se agrega con UNION ALL).
 CREATE PROCEDURE proveedores @unidad nvarchar(5)
 AS
 SELECT s.SUPP_CODE AS IdNitCc, s.NAME AS NombreProveedor, concat(s.SUPP_CODE, ' - ', s.NAME) AS NombreProveedorConcat,
@@ -80,7 +80,14 @@ FROM SunSystemsData.dbo.EC1_SUPP s
 LEFT JOIN SunSystemsData.dbo.EC1_ADDR a ON a.ADDR_CODE = s.ADDR_CODE
 LEFT JOIN EstadosProveedores e ON e.CodigoEstadoProveedorSS = CAST(s.STATUS AS nvarchar(5))
 WHERE @unidad = 'EC1'
-ORDER BY s.NAME;
+UNION ALL
+-- Los proveedores de FA1 (compras), sin dirección ni vigencia en su tabla.
+SELECT s.SUPP_CODE, s.NAME, concat(s.SUPP_CODE, ' - ', s.NAME), NULL, NULL, NULL, NULL, NULL, NULL, NULL,
+    e.NombreEstadoProveedor, NULL, CASE WHEN e.PermiteCompras = 1 THEN 'Habilitado' ELSE 'Bloqueado' END
+FROM SunSystemsData.dbo.FA1_SUPP s
+LEFT JOIN EstadosProveedores e ON e.CodigoEstadoProveedorSS = CAST(s.STATUS AS nvarchar(5))
+WHERE @unidad = 'FA1'
+ORDER BY NombreProveedor;
 GO
 -- Estados a los que puede pasar un proveedor que está en @estadoActual (nombre del estado).
 CREATE PROCEDURE estadosProveedor @estadoActual nvarchar(30)

@@ -59,6 +59,8 @@ namespace JalnoVo.Tests
             Assert.Equal(new[] { "CO-000203", "CO-000202", "CO-000201" }, (await Lista("CO")).Select(p => p.PO_TXN_REF));
             Assert.Equal("830045678 - Tecnología Andina Ltda.", Assert.Single(await s.Get<List<PO>>("Proveedor/GetPOId?id=CO-000203")).SUPP_NAME);
 
+            // La lista de proveedores de la unidad de donde la página toma el nuevo.
+            Assert.Contains(await s.Get<List<Proveedor>>("Proveedor/GetTodoProveedor?unidad=FA1"), p => p.IdNitCc == "900456789");
             var cambio = Assert.Single(await s.Get<List<PO>>("Proveedor/CambioProveedor?proveedor=900456789&idPO=CO-000203"));
             Assert.Equal("900456789", cambio.SUPP_CODE_ORDER_ADDR);
             Assert.Equal("900456789 - Servicios Integrales del Norte S.A.S.", cambio.SUPP_NAME);
