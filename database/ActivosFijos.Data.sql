@@ -1,6 +1,7 @@
 -- Catálogo ActivosFijos.Data del programa: los procedimientos de activos fijos ([BD] af), sobre las tablas
 -- de la unidad en SunSystemsData (<UNIDAD>_ASSET, <UNIDAD>_ASSET_NOTE, <UNIDAD>_ANL_CODE, <UNIDAD>_EMPLEADO).
--- Las tablas del ERP van por unidad y solo PE1 tiene activos fijos: los procedimientos leen las de PE1.
+-- Las tablas del ERP van por unidad y solo PE1 tiene activos fijos: los procedimientos leen las de PE1
+-- (otra unidad se agrega con UNION ALL) y no dan nada para otra unidad.
 IF DB_ID('ActivosFijos.Data') IS NULL CREATE DATABASE [ActivosFijos.Data];
 GO
 USE [ActivosFijos.Data];
@@ -12,7 +13,7 @@ SELECT c.ANL_CAT_ID, c.ANL_CODE, c.NAME, e.EMP_CODE, concat(c.ANL_CODE, ' - ', c
        e.DIRECCION, e.CIUDAD, e.MOBILE_PHONE, e.EMAIL, e.PAIS
 FROM SunSystemsData.dbo.PE1_ANL_CODE c
 LEFT JOIN SunSystemsData.dbo.PE1_EMPLEADO e ON e.ANL_CODE = c.ANL_CODE
-WHERE c.ANL_CAT_ID = 'EMP'
+WHERE c.ANL_CAT_ID = 'EMP' AND @unidad = 'PE1'
 ORDER BY c.NAME;
 GO
 -- Un empleado por su código de análisis.
@@ -22,7 +23,7 @@ SELECT c.ANL_CAT_ID, c.ANL_CODE, c.NAME, e.EMP_CODE, concat(c.ANL_CODE, ' - ', c
        e.DIRECCION, e.CIUDAD, e.MOBILE_PHONE, e.EMAIL, e.PAIS
 FROM SunSystemsData.dbo.PE1_ANL_CODE c
 LEFT JOIN SunSystemsData.dbo.PE1_EMPLEADO e ON e.ANL_CODE = c.ANL_CODE
-WHERE c.ANL_CAT_ID = 'EMP' AND c.ANL_CODE = @id;
+WHERE c.ANL_CAT_ID = 'EMP' AND c.ANL_CODE = @id AND @unidad = 'PE1';
 GO
 -- Activos de la unidad, cada código de análisis al lado de su nombre.
 CREATE PROCEDURE listadoActivosFijos @unidad nvarchar(5)
@@ -38,6 +39,7 @@ LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE sub ON sub.ANL_CAT_ID = 'SUB' AND sub.
 LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE ori ON ori.ANL_CAT_ID = 'ORI' AND ori.ANL_CODE = a.ANL_ORI
 LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE emp ON emp.ANL_CAT_ID = 'EMP' AND emp.ANL_CODE = a.ANL_EMP
 LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE est ON est.ANL_CAT_ID = 'EST' AND est.ANL_CODE = a.ANL_EST
+WHERE @unidad = 'PE1'
 ORDER BY a.ASSET_CODE;
 GO
 -- Los activos cuyo responsable es el empleado @id.
@@ -54,7 +56,7 @@ LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE sub ON sub.ANL_CAT_ID = 'SUB' AND sub.
 LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE ori ON ori.ANL_CAT_ID = 'ORI' AND ori.ANL_CODE = a.ANL_ORI
 LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE emp ON emp.ANL_CAT_ID = 'EMP' AND emp.ANL_CODE = a.ANL_EMP
 LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE est ON est.ANL_CAT_ID = 'EST' AND est.ANL_CODE = a.ANL_EST
-WHERE a.ANL_EMP = @id
+WHERE a.ANL_EMP = @id AND @unidad = 'PE1'
 ORDER BY a.ASSET_CODE;
 GO
 -- La ficha de un activo.
@@ -71,7 +73,7 @@ LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE sub ON sub.ANL_CAT_ID = 'SUB' AND sub.
 LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE ori ON ori.ANL_CAT_ID = 'ORI' AND ori.ANL_CODE = a.ANL_ORI
 LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE emp ON emp.ANL_CAT_ID = 'EMP' AND emp.ANL_CODE = a.ANL_EMP
 LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE est ON est.ANL_CAT_ID = 'EST' AND est.ANL_CODE = a.ANL_EST
-WHERE a.ASSET_CODE = @codigo;
+WHERE a.ASSET_CODE = @codigo AND @unidad = 'PE1';
 GO
 -- Una fila por tipo de activo: NAME (el mismo texto de TIPO_ACTIVO), cantidad de activos y suma de su costo.
 CREATE PROCEDURE gruposActivosFijos @unidad nvarchar(5)
@@ -79,6 +81,7 @@ AS
 SELECT tip.NAME, count(*) AS CANTIDAD, sum(a.BASE_GROSS) AS VALOR
 FROM SunSystemsData.dbo.PE1_ASSET a
 LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE tip ON tip.ANL_CAT_ID = 'TIP' AND tip.ANL_CODE = a.ANL_TIP
+WHERE @unidad = 'PE1'
 GROUP BY tip.NAME
 ORDER BY tip.NAME;
 GO
@@ -90,7 +93,7 @@ SELECT n.ASSET_CODE, a.S_HEAD, a.BASE_GROSS, n.ASSET_NOTE_CODE, n.DESCR, n.DESCR
 FROM SunSystemsData.dbo.PE1_ASSET_NOTE n
 JOIN SunSystemsData.dbo.PE1_ASSET a ON a.ASSET_CODE = n.ASSET_CODE
 LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE emp ON emp.ANL_CAT_ID = 'EMP' AND emp.ANL_CODE = n.LOCN_EMP
-WHERE n.ASSET_CODE = @codigo
+WHERE n.ASSET_CODE = @codigo AND @unidad = 'PE1'
 ORDER BY n.ASSET_NOTE_CODE;
 GO
 -- Notas de todos los activos de la unidad.
@@ -101,6 +104,7 @@ SELECT n.ASSET_CODE, a.S_HEAD, a.BASE_GROSS, n.ASSET_NOTE_CODE, n.DESCR, n.DESCR
 FROM SunSystemsData.dbo.PE1_ASSET_NOTE n
 JOIN SunSystemsData.dbo.PE1_ASSET a ON a.ASSET_CODE = n.ASSET_CODE
 LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE emp ON emp.ANL_CAT_ID = 'EMP' AND emp.ANL_CODE = n.LOCN_EMP
+WHERE @unidad = 'PE1'
 ORDER BY n.ASSET_CODE, n.ASSET_NOTE_CODE;
 GO
 -- Estados (novedades) que se pueden dar a un activo.
@@ -108,7 +112,7 @@ CREATE PROCEDURE estadosActivoFijo @unidad nvarchar(5)
 AS
 SELECT ANL_CAT_ID, ANL_CODE, NAME
 FROM SunSystemsData.dbo.PE1_ANL_CODE
-WHERE ANL_CAT_ID = 'EST'
+WHERE ANL_CAT_ID = 'EST' AND @unidad = 'PE1'
 ORDER BY ANL_CODE;
 GO
 -- Cambia el responsable y el estado de un activo. Codigo 0 si el activo, el empleado y el estado existen
@@ -120,9 +124,9 @@ SELECT CASE WHEN count(*) = 1 THEN 0 ELSE 1 END AS Codigo,
 FROM SunSystemsData.dbo.PE1_ASSET a
 JOIN SunSystemsData.dbo.PE1_ANL_CODE emp ON emp.ANL_CAT_ID = 'EMP' AND emp.ANL_CODE = @idEmpleado
 JOIN SunSystemsData.dbo.PE1_ANL_CODE est ON est.ANL_CAT_ID = 'EST' AND est.ANL_CODE = @idEstado
-WHERE a.ASSET_CODE = @idAF;
+WHERE a.ASSET_CODE = @idAF AND @unidad = 'PE1';
 UPDATE SunSystemsData.dbo.PE1_ASSET SET ANL_EMP = @idEmpleado, ANL_EST = @idEstado
-WHERE ASSET_CODE = @idAF
+WHERE ASSET_CODE = @idAF AND @unidad = 'PE1'
   AND EXISTS (SELECT 1 FROM SunSystemsData.dbo.PE1_ANL_CODE WHERE ANL_CAT_ID = 'EMP' AND ANL_CODE = @idEmpleado)
   AND EXISTS (SELECT 1 FROM SunSystemsData.dbo.PE1_ANL_CODE WHERE ANL_CAT_ID = 'EST' AND ANL_CODE = @idEstado);
 GO
@@ -135,7 +139,7 @@ SELECT CASE WHEN count(*) = 1 THEN 0 ELSE 1 END AS Codigo,
 FROM SunSystemsData.dbo.PE1_ASSET a
 JOIN SunSystemsData.dbo.PE1_ANL_CODE emp ON emp.ANL_CAT_ID = 'EMP' AND emp.ANL_CODE = @idEmpleado
 JOIN SunSystemsData.dbo.PE1_ANL_CODE est ON est.ANL_CAT_ID = 'EST' AND est.ANL_CODE = @idEstado
-WHERE a.ASSET_CODE = @idAF;
+WHERE a.ASSET_CODE = @idAF AND @unidad = 'PE1';
 INSERT INTO SunSystemsData.dbo.PE1_ASSET_NOTE (ASSET_CODE, ASSET_NOTE_CODE, DESCR, DESCR_2, LOCN_EMP, FINANCE_START_DATETIME, FINANCE_END_DATETIME)
 SELECT a.ASSET_CODE,
        (SELECT isnull(max(n.ASSET_NOTE_CODE), 0) + 1 FROM SunSystemsData.dbo.PE1_ASSET_NOTE n WHERE n.ASSET_CODE = a.ASSET_CODE),
@@ -143,5 +147,5 @@ SELECT a.ASSET_CODE,
 FROM SunSystemsData.dbo.PE1_ASSET a
 JOIN SunSystemsData.dbo.PE1_ANL_CODE emp ON emp.ANL_CAT_ID = 'EMP' AND emp.ANL_CODE = @idEmpleado
 JOIN SunSystemsData.dbo.PE1_ANL_CODE est ON est.ANL_CAT_ID = 'EST' AND est.ANL_CODE = @idEstado
-WHERE a.ASSET_CODE = @idAF;
+WHERE a.ASSET_CODE = @idAF AND @unidad = 'PE1';
 GO

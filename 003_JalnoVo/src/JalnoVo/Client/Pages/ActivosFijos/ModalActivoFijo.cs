@@ -383,9 +383,8 @@ namespace JalnoVo.Client.Pages.ActivosFijos
                     await CargarEmpleado(datosActivoFijo[0].CEDULA, unidadCode);
                     await ValidarMail(empleado[0].EMAIL, empleado[0].NAME, datosActivoFijo[0].S_HEAD, datosActivoFijo[0].ESTADO);
 
-                    // The mail service signals failure with the string "0". Any other value is
-                    // taken as success and shown to the user as the address the mail went to.
-                    if (valida.Valida == "0")
+                    // The mail service answers "1" when the mail was sent; any other value is the error.
+                    if (valida.Valida != "1")
                     {
                         await JS.MostrarMensaje("Información", "Se actualizó la Información del Activo Fijo, pero no fue posible enviar el mail", IJSExtensions.TipoMensajeSweetAlert.error);
                     }
