@@ -546,6 +546,9 @@ namespace JalnoVo.Client.Pages.Welvilix
             builder.OpenElement(51, "div");
             builder.OpenComponent<RadzenTabs>(52);
             builder.AddAttribute(53, "RenderMode", TabRenderMode.Client);
+            // Radzen 11 sets its own onclick on the tab button over the item's attributes, so the click
+            // on Documentos (index 1) is taken here, before the tab changes.
+            builder.AddAttribute(156, "CanChange", EventCallback.Factory.Create<TabsCanChangeEventArgs>(this, args => args.NewIndex == 1 ? ValidarUpload() : Task.CompletedTask));
             builder.AddAttribute(54, "Tabs", (RenderFragment)(tabs =>
             {
                 tabs.OpenComponent<RadzenTabsItem>(55);
@@ -567,7 +570,6 @@ namespace JalnoVo.Client.Pages.Welvilix
                     // DetalleProveedor.
                     tabs.OpenComponent<RadzenTabsItem>(154);
                     tabs.AddAttribute(155, "Text", "Documentos");
-                    tabs.AddAttribute(156, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, args => ValidarUpload()));
                     tabs.AddAttribute(157, "ChildContent", (RenderFragment)DocumentosProveedor);
                     tabs.CloseComponent();
                 }
