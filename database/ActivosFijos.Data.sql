@@ -25,7 +25,8 @@ FROM SunSystemsData.dbo.PE1_ANL_CODE c
 LEFT JOIN SunSystemsData.dbo.PE1_EMPLEADO e ON e.ANL_CODE = c.ANL_CODE
 WHERE c.ANL_CAT_ID = 'EMP' AND c.ANL_CODE = @id AND @unidad = 'PE1';
 GO
--- Activos de la unidad, cada código de análisis al lado de su nombre.
+-- Activos de la unidad, cada código de análisis al lado de su nombre (también la ficha de uno y los de un
+-- responsable, que el controlador toma de esta lista).
 CREATE PROCEDURE listadoActivosFijos @unidad nvarchar(5)
 AS
 SELECT a.ASSET_CODE, a.STATUS, a.ASSET_STATUS, a.S_HEAD, a.DESCR AS DESCRAF, a.BASE_GROSS,
@@ -42,39 +43,6 @@ LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE est ON est.ANL_CAT_ID = 'EST' AND est.
 WHERE @unidad = 'PE1'
 ORDER BY a.ASSET_CODE;
 GO
--- Los activos cuyo responsable es el empleado @id.
-CREATE PROCEDURE listadoActivosFijosxResponsable @unidad nvarchar(5), @id nvarchar(15)
-AS
-SELECT a.ASSET_CODE, a.STATUS, a.ASSET_STATUS, a.S_HEAD, a.DESCR AS DESCRAF, a.BASE_GROSS,
-       a.ANL_TIP AS CODTIPO, tip.NAME AS TIPO_ACTIVO, a.ANL_GRU AS CODGRUPO, gru.NAME AS GRUPO_ACTIVO,
-       a.ANL_SUB AS CODSUBGRUPO, sub.NAME AS SUBGRUPO_ACTIVO, a.ANL_ORI AS CODORIGEN, ori.NAME AS ORIGEN_GEOGRAFICO,
-       a.ANL_EMP AS CEDULA, emp.NAME AS RESPONSABLE, a.ANL_EST AS CODESTADO, est.NAME AS ESTADO
-FROM SunSystemsData.dbo.PE1_ASSET a
-LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE tip ON tip.ANL_CAT_ID = 'TIP' AND tip.ANL_CODE = a.ANL_TIP
-LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE gru ON gru.ANL_CAT_ID = 'GRU' AND gru.ANL_CODE = a.ANL_GRU
-LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE sub ON sub.ANL_CAT_ID = 'SUB' AND sub.ANL_CODE = a.ANL_SUB
-LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE ori ON ori.ANL_CAT_ID = 'ORI' AND ori.ANL_CODE = a.ANL_ORI
-LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE emp ON emp.ANL_CAT_ID = 'EMP' AND emp.ANL_CODE = a.ANL_EMP
-LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE est ON est.ANL_CAT_ID = 'EST' AND est.ANL_CODE = a.ANL_EST
-WHERE a.ANL_EMP = @id AND @unidad = 'PE1'
-ORDER BY a.ASSET_CODE;
-GO
--- La ficha de un activo.
-CREATE PROCEDURE datosActivoFijo @codigo nvarchar(10), @unidad nvarchar(5)
-AS
-SELECT a.ASSET_CODE, a.STATUS, a.ASSET_STATUS, a.S_HEAD, a.DESCR AS DESCRAF, a.BASE_GROSS,
-       a.ANL_TIP AS CODTIPO, tip.NAME AS TIPO_ACTIVO, a.ANL_GRU AS CODGRUPO, gru.NAME AS GRUPO_ACTIVO,
-       a.ANL_SUB AS CODSUBGRUPO, sub.NAME AS SUBGRUPO_ACTIVO, a.ANL_ORI AS CODORIGEN, ori.NAME AS ORIGEN_GEOGRAFICO,
-       a.ANL_EMP AS CEDULA, emp.NAME AS RESPONSABLE, a.ANL_EST AS CODESTADO, est.NAME AS ESTADO
-FROM SunSystemsData.dbo.PE1_ASSET a
-LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE tip ON tip.ANL_CAT_ID = 'TIP' AND tip.ANL_CODE = a.ANL_TIP
-LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE gru ON gru.ANL_CAT_ID = 'GRU' AND gru.ANL_CODE = a.ANL_GRU
-LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE sub ON sub.ANL_CAT_ID = 'SUB' AND sub.ANL_CODE = a.ANL_SUB
-LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE ori ON ori.ANL_CAT_ID = 'ORI' AND ori.ANL_CODE = a.ANL_ORI
-LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE emp ON emp.ANL_CAT_ID = 'EMP' AND emp.ANL_CODE = a.ANL_EMP
-LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE est ON est.ANL_CAT_ID = 'EST' AND est.ANL_CODE = a.ANL_EST
-WHERE a.ASSET_CODE = @codigo AND @unidad = 'PE1';
-GO
 -- Una fila por tipo de activo: NAME (el mismo texto de TIPO_ACTIVO), cantidad de activos y suma de su costo.
 CREATE PROCEDURE gruposActivosFijos @unidad nvarchar(5)
 AS
@@ -85,18 +53,7 @@ WHERE @unidad = 'PE1'
 GROUP BY tip.NAME
 ORDER BY tip.NAME;
 GO
--- Notas de un activo.
-CREATE PROCEDURE notasActivoFijo @codigo nvarchar(10), @unidad nvarchar(5)
-AS
-SELECT n.ASSET_CODE, a.S_HEAD, a.BASE_GROSS, n.ASSET_NOTE_CODE, n.DESCR, n.DESCR_2, n.LOCN_EMP, emp.NAME AS RESPONSABLE,
-       n.FINANCE_START_DATETIME, n.FINANCE_END_DATETIME
-FROM SunSystemsData.dbo.PE1_ASSET_NOTE n
-JOIN SunSystemsData.dbo.PE1_ASSET a ON a.ASSET_CODE = n.ASSET_CODE
-LEFT JOIN SunSystemsData.dbo.PE1_ANL_CODE emp ON emp.ANL_CAT_ID = 'EMP' AND emp.ANL_CODE = n.LOCN_EMP
-WHERE n.ASSET_CODE = @codigo AND @unidad = 'PE1'
-ORDER BY n.ASSET_NOTE_CODE;
-GO
--- Notas de todos los activos de la unidad.
+-- Notas de todos los activos de la unidad (las de un activo las toma el controlador de esta lista).
 CREATE PROCEDURE todoNotasActivoFijo @unidad nvarchar(5)
 AS
 SELECT n.ASSET_CODE, a.S_HEAD, a.BASE_GROSS, n.ASSET_NOTE_CODE, n.DESCR, n.DESCR_2, n.LOCN_EMP, emp.NAME AS RESPONSABLE,

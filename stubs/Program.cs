@@ -10,9 +10,9 @@ namespace JalnoVo.Stubs
 {
     public sealed class StandIns : IDisposable
     {
-        public SqlServerStandIn SqlServer;
-        public SunSystemsConnectStandIn SunSystemsConnect;
-        public SmtpStandIn Smtp;
+        private SqlServerStandIn SqlServer;
+        private SunSystemsConnectStandIn SunSystemsConnect;
+        private SmtpStandIn Smtp;
         public string CarpetaCorreo;
 
         public static string BuscarRaiz(string desde)

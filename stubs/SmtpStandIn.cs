@@ -47,12 +47,9 @@ namespace JalnoVo.Stubs
             X509Certificate2 certificado = CargarOCrearCertificado();
             ConfiarEnCertificado(certificado);
 
-            IPAddress direccion;
-            if (!IPAddress.TryParse(host, out direccion)) direccion = Dns.GetHostAddresses(host)[0];
-
             ISmtpServerOptions opciones = new SmtpServerOptionsBuilder()
                 .ServerName("localhost")
-                .Endpoint(e => e.Endpoint(new IPEndPoint(direccion, puerto))
+                .Endpoint(e => e.Endpoint(new IPEndPoint(IPAddress.Parse(host), puerto))
                     .IsSecure(true)                 // TLS al conectar (implícito)
                     .Certificate(certificado)
                     .AuthenticationRequired(true))  // sin AUTH no hay MAIL FROM
@@ -133,7 +130,7 @@ namespace JalnoVo.Stubs
             }
         }
 
-        // Guarda el contenido crudo de cada mensaje de una sesión autenticada como <fecha>-<guid>.eml.
+        // Guarda el contenido crudo de cada mensaje (solo llegan de sesiones autenticadas) como <fecha>-<guid>.eml.
         private sealed class AlmacenEml : MessageStore
         {
             private readonly string carpeta;
@@ -142,7 +139,6 @@ namespace JalnoVo.Stubs
 
             public override async Task<SmtpResponse> SaveAsync(ISessionContext contexto, IMessageTransaction transaccion, ReadOnlySequence<byte> contenido, CancellationToken cancelacion)
             {
-                if (!contexto.Authentication.IsAuthenticated) return SmtpResponse.AuthenticationRequired;
                 string nombre = DateTime.Now.ToString("yyyyMMddHHmmssfff") + "-" + Guid.NewGuid().ToString() + ".eml";
                 using (FileStream archivo = File.Create(Path.Combine(carpeta, nombre)))
                 {

@@ -6,12 +6,10 @@
 // Reescrituras de T-SQL a SQLite (solo las que este proyecto envía):
 //   Catalogo.dbo.Tabla / [Catalogo].[dbo].[Tabla] -> [Catalogo].Tabla (o main.Tabla para el catálogo del login);
 //   dbo.Tabla -> Tabla
-//   SELECT TOP(n) ... / TOP n           -> SELECT ... LIMIT n            (EF Core: TOP(1), TOP(2))
-//   N'texto'                            -> 'texto'
-//   SET NOCOUNT ON|OFF; SET IMPLICIT_TRANSACTIONS OFF;  -> se omiten
-//   UPDATE/DELETE ... OUTPUT 1 WHERE ...             -> ... WHERE ... RETURNING 1  (EF Core)
-//   INSERT ... OUTPUT INSERTED.[c] VALUES (...)      -> ... VALUES (...) RETURNING [c]
-//   isnull( -> ifnull(      getdate() -> datetime('now','localtime')      len( -> length(
+//   SELECT TOP(n) ...                   -> SELECT ... LIMIT n            (EF Core)
+//   SET NOCOUNT ON; SET IMPLICIT_TRANSACTIONS OFF;   -> se omiten    (EF Core)
+//   UPDATE ... OUTPUT 1 WHERE ...                    -> ... WHERE ... RETURNING 1  (EF Core)
+//   isnull( -> ifnull(      getdate() -> datetime('now','localtime')
 //   @param + '...'  -> @param || '...'  (el "like @tipo + '-%'" de ProveedorController)
 //   STRING_AGG(x, s) WITHIN GROUP (ORDER BY o)  -> string_agg(x, s ORDER BY o)   (argumentos sin paréntesis)
 //   Funciones de T-SQL que SQLite no tiene, registradas en cada conexión: replicate(s, n), left(s, n), right(s, n).
@@ -24,7 +22,7 @@
 //                                          ORDINAL_POSITION FROM [Cat].sqlite_master, pragma_table_info)
 //   ALTER TABLE t NOCHECK|CHECK CONSTRAINT ALL -> se omite: SQLite no apaga restricciones por tabla, y las
 //                                          tablas del ERP de stubs/sunsystems no tienen claves foráneas ni CHECK
-//   En scripts: int IDENTITY(1,1) -> INTEGER; (max) se quita; CLUSTERED/NONCLUSTERED se quitan;
+//   En scripts: int IDENTITY(1,1) -> INTEGER; (max) se quita;
 //   los lotes con CREATE DATABASE se omiten.
 using Microsoft.Data.Sqlite;
 using System;
@@ -45,13 +43,11 @@ namespace JalnoVo.Stubs
 
     public class SqlServerCatalogos
     {
-        private readonly string carpetaDatos;
         private readonly Dictionary<string, string> archivos = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, Dictionary<string, Procedimiento>> procedimientos = new Dictionary<string, Dictionary<string, Procedimiento>>(StringComparer.OrdinalIgnoreCase);
 
         public SqlServerCatalogos(string raiz, string carpetaDatos)
         {
-            this.carpetaDatos = carpetaDatos;
             Directory.CreateDirectory(carpetaDatos);
             var scripts = new List<string>();
             foreach (var carpeta in new[] { Path.Combine(raiz, "database"), Path.Combine(raiz, "stubs", "sunsystems") })
@@ -116,8 +112,6 @@ namespace JalnoVo.Stubs
             }
         }
 
-        public IEnumerable<string> Catalogos => archivos.Keys;
-
         public bool Existe(string catalogo) => archivos.ContainsKey(catalogo);
 
         /// <summary>Abre el catálogo como main y adjunta los demás con su nombre.</summary>
@@ -153,7 +147,7 @@ namespace JalnoVo.Stubs
         private static Procedimiento LeerProcedimiento(string lote)
         {
             lote = Regex.Replace(lote, @"^\s*--.*$", "", RegexOptions.Multiline);
-            var m = Regex.Match(lote, @"^\s*CREATE\s+(?:OR\s+ALTER\s+)?PROC(?:EDURE)?\s+(?:\[?dbo\]?\.)?\[?(\w+)\]?\s*\(?(.*?)\)?\s*\bAS\b(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            var m = Regex.Match(lote, @"^\s*CREATE\s+PROC(?:EDURE)?\s+(?:\[?dbo\]?\.)?\[?(\w+)\]?(.*?)\bAS\b(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             if (!m.Success) return null;
             var proc = new Procedimiento { Nombre = m.Groups[1].Value };
             foreach (Match p in Regex.Matches(m.Groups[2].Value, @"@\w+"))
@@ -170,7 +164,6 @@ namespace JalnoVo.Stubs
         {
             sql = Regex.Replace(sql, @"\bint\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)", "INTEGER", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"\(\s*max\s*\)", "", RegexOptions.IgnoreCase);
-            sql = Regex.Replace(sql, @"\b(NON)?CLUSTERED\b", "", RegexOptions.IgnoreCase);
             return sql;
         }
 
@@ -208,7 +201,7 @@ namespace JalnoVo.Stubs
             return lista;
         }
 
-        /// <summary>Reescribe una sentencia (o un lote) de T-SQL a SQLite; null si se omite.</summary>
+        /// <summary>Reescribe una sentencia (o un lote) de T-SQL a SQLite.</summary>
         public static string Reescribir(string sql, string catalogoActual)
         {
             sql = Regex.Replace(sql, @"\bsys\s*\.\s*databases\b", m =>
@@ -232,32 +225,22 @@ namespace JalnoVo.Stubs
                 return string.Equals(catalogo, catalogoActual, StringComparison.OrdinalIgnoreCase) ? "main." : "[" + catalogo + "].";
             }, RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"(?<![\w\].])(?:\[dbo\]|dbo)\s*\.", "", RegexOptions.IgnoreCase);
-            sql = Regex.Replace(sql, @"(?<![\w'])N'", "'");
             sql = Regex.Replace(sql, @"\bisnull\s*\(", "ifnull(", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"\bgetdate\s*\(\s*\)", "datetime('now','localtime')", RegexOptions.IgnoreCase);
-            sql = Regex.Replace(sql, @"\blen\s*\(", "length(", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"(@\w+)\s*\+\s*'", "$1 || '");
             sql = Regex.Replace(sql, @"\bSTRING_AGG\s*\(([^()]*)\)\s*WITHIN\s+GROUP\s*\(\s*(ORDER\s+BY\s+[^()]*?)\s*\)", "string_agg($1 $2)", RegexOptions.IgnoreCase);
             return sql;
         }
 
-        /// <summary>Reescrituras propias de una sola sentencia (TOP, OUTPUT, SET).</summary>
+        /// <summary>Reescrituras propias de una sola sentencia (TOP, OUTPUT 1, SET); null si se omite.</summary>
         public static string ReescribirSentencia(string sentencia)
         {
-            if (Regex.IsMatch(sentencia, @"^SET\s+(NOCOUNT|IMPLICIT_TRANSACTIONS|ANSI_\w+|QUOTED_IDENTIFIER|XACT_ABORT)\b", RegexOptions.IgnoreCase)) return null;
+            if (Regex.IsMatch(sentencia, @"^SET\s+(NOCOUNT|IMPLICIT_TRANSACTIONS)\b", RegexOptions.IgnoreCase)) return null;
             if (Regex.IsMatch(sentencia, @"^ALTER\s+TABLE\s+.+\s(NO)?CHECK\s+CONSTRAINT\s+ALL$", RegexOptions.IgnoreCase | RegexOptions.Singleline)) return null;
-            var top = Regex.Match(sentencia, @"^(SELECT\s+(?:DISTINCT\s+)?)TOP\s*(?:\(\s*([\w@]+)\s*\)|([\w@]+))\s*", RegexOptions.IgnoreCase);
-            if (top.Success)
-            {
-                var n = top.Groups[2].Success ? top.Groups[2].Value : top.Groups[3].Value;
-                sentencia = top.Groups[1].Value + sentencia.Substring(top.Length) + " LIMIT " + n;
-            }
-            var salida = Regex.Match(sentencia, @"\sOUTPUT\s+(.+?)\s+(?=VALUES\b|WHERE\b|SELECT\b|DEFAULT\b)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
-            if (salida.Success)
-            {
-                var columnas = Regex.Replace(salida.Groups[1].Value, @"\b(INSERTED|DELETED)\.", "", RegexOptions.IgnoreCase);
-                sentencia = sentencia.Remove(salida.Index, salida.Length).Insert(salida.Index, " ") + " RETURNING " + columnas;
-            }
+            var top = Regex.Match(sentencia, @"^SELECT\s+TOP\s*\(\s*(\d+)\s*\)", RegexOptions.IgnoreCase);
+            if (top.Success) sentencia = "SELECT" + sentencia.Substring(top.Length) + " LIMIT " + top.Groups[1].Value;
+            var salida = Regex.Match(sentencia, @"\sOUTPUT\s+1\s", RegexOptions.IgnoreCase);
+            if (salida.Success) sentencia = sentencia.Remove(salida.Index, salida.Length).Insert(salida.Index, " ") + " RETURNING 1";
             return sentencia;
         }
     }

@@ -1,6 +1,6 @@
 // Stand-in de SQL Server: escucha TDS 7.4 en 127.0.0.1 (sin cifrado; las cadenas de conexión dicen
 // Encrypt=False) y pasa el SQL a SQLite a través de SqlServerCatalogos. Responde lotes SQL y RPC
-// sp_executesql con parámetros (lo que envían Dapper y EF Core), transacciones, y convierte los errores de
+// sp_executesql con parámetros (lo que envían Dapper y EF Core), y convierte los errores de
 // SQLite en errores de SQL Server (SqlException en el cliente). El catálogo del login es el de trabajo; uno
 // desconocido hace fallar el login. Ejecuta también sp_CCue_CuentasWebService, que en el servidor real hace
 // una llamada HTTP con automatización OLE: aquí la hace él mismo (POST del payload a @Url con el SOAPAction).
@@ -35,8 +35,6 @@ namespace JalnoVo.Stubs
             this.usuario = usuario;
             this.contrasena = contrasena;
         }
-
-        public SqlServerCatalogos Catalogos => catalogos;
 
         public void Start()
         {
@@ -74,7 +72,6 @@ namespace JalnoVo.Stubs
             private int tamanoPaquete = 4096;
             private string catalogo;
             private SqliteConnection conexion;
-            private SqliteTransaction transaccion;
 
             public Sesion(SqlServerStandIn servidor, TcpClient cliente)
             {
@@ -87,19 +84,16 @@ namespace JalnoVo.Stubs
             {
                 try
                 {
-                    byte tipo, estado;
+                    byte tipo;
                     byte[] mensaje;
-                    while ((mensaje = LeerMensaje(out tipo, out estado)) != null)
+                    while ((mensaje = LeerMensaje(out tipo)) != null)
                     {
-                        if ((estado & 0x18) != 0 && transaccion != null) { transaccion.Rollback(); transaccion = null; }
                         switch (tipo)
                         {
                             case 0x12: Enviar(RespuestaPrelogin()); break;
                             case 0x10: if (!Login(mensaje)) return; break;
                             case 0x01: Ejecutar(() => Lote(mensaje)); break;
                             case 0x03: Ejecutar(() => Rpc(mensaje)); break;
-                            case 0x0E: Ejecutar(() => Transaccion(mensaje)); break;
-                            case 0x06: var d = new Tds(); d.Done(0xFD, 0x20, 0); Enviar(d); break;
                             default: return;
                         }
                     }
@@ -108,22 +102,20 @@ namespace JalnoVo.Stubs
                 catch (ObjectDisposedException) { }
                 finally
                 {
-                    transaccion?.Dispose();
                     conexion?.Dispose();
                     cliente.Dispose();
                 }
             }
 
-            private byte[] LeerMensaje(out byte tipo, out byte estado)
+            private byte[] LeerMensaje(out byte tipo)
             {
-                tipo = 0; estado = 0;
+                tipo = 0;
                 var datos = new MemoryStream();
                 var cabecera = new byte[8];
                 while (true)
                 {
                     if (!LeerExacto(cabecera, 8)) return null;
                     tipo = cabecera[0];
-                    estado |= cabecera[1];
                     int largo = (cabecera[2] << 8) | cabecera[3];
                     var cuerpo = new byte[largo - 8];
                     if (!LeerExacto(cuerpo, cuerpo.Length)) return null;
@@ -246,33 +238,10 @@ namespace JalnoVo.Stubs
                 return t;
             }
 
-            private Tds Transaccion(byte[] m)
-            {
-                int tipo = BitConverter.ToUInt16(m, SaltarEncabezados(m));
-                var t = new Tds();
-                var descriptor = BitConverter.GetBytes(1L);
-                if (tipo == 5)
-                {
-                    transaccion = conexion.BeginTransaction();
-                    t.EnvChangeBytes(8, descriptor, new byte[0]);
-                }
-                else if (tipo == 7 || tipo == 8)
-                {
-                    if (tipo == 7) transaccion?.Commit(); else transaccion?.Rollback();
-                    transaccion?.Dispose();
-                    transaccion = null;
-                    t.EnvChangeBytes((byte)(tipo == 7 ? 9 : 10), new byte[0], descriptor);
-                }
-                t.Done(0xFD, 0, 0);
-                return t;
-            }
-
             private Tds Rpc(byte[] m)
             {
-                var l = new Lector(m, SaltarEncabezados(m));
-                int largoNombre = l.U16();
-                string proc = largoNombre == 0xFFFF ? (l.U16() == 10 ? "sp_executesql" : "?") : l.Texto(largoNombre);
-                l.U16();
+                // sp_executesql (ProcID 10): la sentencia, la declaración de los parámetros y sus valores.
+                var l = new Lector(m, SaltarEncabezados(m) + 6);
                 var parametros = new List<KeyValuePair<string, object>>();
                 while (l.Quedan > 0)
                 {
@@ -280,25 +249,10 @@ namespace JalnoVo.Stubs
                     l.B();
                     parametros.Add(new KeyValuePair<string, object>(nombre, l.Valor()));
                 }
+                var valores = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+                foreach (var p in parametros.Skip(2)) valores[p.Key] = p.Value;
                 var t = new Tds();
-                if (string.Equals(proc, "sp_executesql", StringComparison.OrdinalIgnoreCase))
-                {
-                    var valores = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-                    foreach (var p in parametros.Skip(2)) valores[p.Key] = p.Value;
-                    EjecutarSql(t, Convert.ToString(parametros[0].Value), valores, true);
-                }
-                else
-                {
-                    var valores = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-                    var llamada = new StringBuilder("exec " + proc);
-                    for (int i = 0; i < parametros.Count; i++)
-                    {
-                        var nombre = parametros[i].Key.Length > 0 ? parametros[i].Key : "@p" + i;
-                        valores[nombre] = parametros[i].Value;
-                        llamada.Append(i == 0 ? " " : ",").Append(nombre);
-                    }
-                    EjecutarSql(t, llamada.ToString(), valores, true);
-                }
+                EjecutarSql(t, Convert.ToString(parametros[0].Value), valores, true);
                 t.B(0x79); t.I32(0);
                 t.Done(0xFE, 0, 0);
                 return t;
@@ -338,27 +292,15 @@ namespace JalnoVo.Stubs
 
             private static List<object> Argumentos(string texto, Dictionary<string, object> valores)
             {
-                var lista = new List<object>();
-                if (string.IsNullOrWhiteSpace(texto)) return lista;
-                foreach (Match a in Regex.Matches(texto, @"\s*('(?:[^']|'')*'|[^,]+)\s*(?:,|$)"))
-                {
-                    var v = a.Groups[1].Value.Trim();
-                    v = Regex.Replace(v, @"^@\w+\s*=\s*", "");
-                    object valor;
-                    if (v.StartsWith("@")) valor = valores.TryGetValue(v, out valor) ? valor : null;
-                    else if (v.StartsWith("'")) valor = v.Substring(1, v.Length - 2).Replace("''", "'");
-                    else if (string.Equals(v, "NULL", StringComparison.OrdinalIgnoreCase)) valor = null;
-                    else valor = double.Parse(v, CultureInfo.InvariantCulture);
-                    lista.Add(valor);
-                }
-                return lista;
+                // Los argumentos son parámetros del pedido: "@a,@b".
+                object valor;
+                return Regex.Matches(texto ?? "", @"@\w+").Cast<Match>().Select(a => valores.TryGetValue(a.Value, out valor) ? valor : null).ToList();
             }
 
             private void EjecutarSentencia(Tds t, string sentencia, Dictionary<string, object> valores, byte token)
             {
                 using (var comando = conexion.CreateCommand())
                 {
-                    comando.Transaction = transaccion;
                     comando.CommandText = sentencia;
                     foreach (var nombre in Regex.Matches(Regex.Replace(sentencia, @"'(?:[^']|'')*'", "''"), @"@\w+").Cast<Match>().Select(x => x.Value).Distinct(StringComparer.Ordinal))
                     {
@@ -453,18 +395,16 @@ namespace JalnoVo.Stubs
                 else if (d == "integer" && valores.Any(v => v is double)) c.clase = "float";
                 else if (d.Contains("int")) c.clase = "int";
                 else if (d == "bit") c.clase = "bit";
-                else if (d.StartsWith("decimal") || d.StartsWith("numeric") || d.Contains("money")) { c.clase = "decimal"; c.escala = m.Success ? int.Parse(m.Groups[1].Value) : 4; }
-                else if (d == "real" || d.StartsWith("float") || d.StartsWith("double")) c.clase = "float";
+                else if (d.StartsWith("decimal")) { c.clase = "decimal"; c.escala = m.Success ? int.Parse(m.Groups[1].Value) : 4; }
+                else if (d == "real" || d.StartsWith("float")) c.clase = "float";
                 else if (d.StartsWith("datetimeoffset")) c.clase = "datetimeoffset";
-                else if (d.StartsWith("datetime") || d.StartsWith("smalldatetime")) c.clase = "datetime2";
-                else if (d == "date") c.clase = "date";
-                else if (d == "blob" || d.Contains("binary") || d == "image") c.clase = "varbinary";
+                else if (d.StartsWith("datetime")) c.clase = "datetime2";
                 else c.clase = "nvarchar";
                 foreach (var v in valores)
                 {
                     if (v == null || v is DBNull) continue;
                     try { c.Convertir(v); }
-                    catch (Exception) { c.clase = v is byte[] ? "varbinary" : "nvarchar"; break; }
+                    catch (Exception) { c.clase = "nvarchar"; break; }
                 }
                 return c;
             }
@@ -480,10 +420,8 @@ namespace JalnoVo.Stubs
                     case "decimal": return Math.Round(v is string ? decimal.Parse((string)v, NumberStyles.Float, cultura) : Convert.ToDecimal(v, cultura), escala);
                     case "float": return Convert.ToDouble(v, cultura);
                     case "datetimeoffset": return DateTimeOffset.Parse((string)v, cultura, DateTimeStyles.AssumeUniversal);
-                    case "datetime2":
-                    case "date": return DateTime.Parse((string)v, cultura);
-                    case "varbinary": return (byte[])v;
-                    default: return v is byte[] ? Encoding.UTF8.GetString((byte[])v) : Convert.ToString(v, cultura);
+                    case "datetime2": return DateTime.Parse((string)v, cultura);
+                    default: return Convert.ToString(v, cultura);
                 }
             }
 
@@ -498,8 +436,6 @@ namespace JalnoVo.Stubs
                     case "float": t.B(0x6D); t.B(8); break;
                     case "datetimeoffset": t.B(0x2B); t.B(7); break;
                     case "datetime2": t.B(0x2A); t.B(7); break;
-                    case "date": t.B(0x28); break;
-                    case "varbinary": t.B(0xA5); t.U16(0xFFFF); break;
                     default: t.B(0xE7); t.U16(0xFFFF); t.Bytes(Tds.Intercalacion); break;
                 }
             }
@@ -507,10 +443,10 @@ namespace JalnoVo.Stubs
             public void EscribirValor(Tds t, object v)
             {
                 bool nulo = v == null || v is DBNull;
-                if (clase == "nvarchar" || clase == "varbinary")
+                if (clase == "nvarchar")
                 {
                     if (nulo) { t.Bytes(BitConverter.GetBytes(ulong.MaxValue)); return; }
-                    var datos = clase == "nvarchar" ? Encoding.Unicode.GetBytes((string)Convertir(v)) : (byte[])v;
+                    var datos = Encoding.Unicode.GetBytes((string)Convertir(v));
                     t.Bytes(BitConverter.GetBytes((long)datos.Length));
                     if (datos.Length > 0) { t.I32(datos.Length); t.Bytes(datos); }
                     t.I32(0);
@@ -534,7 +470,6 @@ namespace JalnoVo.Stubs
                             t.B(17); t.B(d < 0 ? (byte)0 : (byte)1); t.Bytes(bytes);
                             break;
                         }
-                    case "date": t.B(3); Tds.Fecha(t, (DateTime)x); break;
                     case "datetime2": t.B(8); Tds.Hora(t, ((DateTime)x).TimeOfDay); Tds.Fecha(t, (DateTime)x); break;
                     case "datetimeoffset":
                         {
@@ -559,12 +494,13 @@ namespace JalnoVo.Stubs
             public string Texto(int caracteres) { var s = Encoding.Unicode.GetString(m, p, caracteres * 2); p += caracteres * 2; return s; }
             private byte[] Bytes(int n) { var b = new byte[n]; Buffer.BlockCopy(m, p, b, 0, n); p += n; return b; }
 
+            /// <summary>Los tipos que envían Dapper y EF Core aquí: int, bit, datetime, datetimeoffset y nvarchar.</summary>
             public object Valor()
             {
                 byte tipo = B();
                 switch (tipo)
                 {
-                    case 0x26: case 0x68: case 0x6D: case 0x6E: case 0x6F: case 0x24:
+                    case 0x26: case 0x68: case 0x6F:
                         {
                             B();
                             int n = B();
@@ -572,67 +508,38 @@ namespace JalnoVo.Stubs
                             var b = Bytes(n);
                             if (tipo == 0x26) return n == 1 ? b[0] : n == 2 ? BitConverter.ToInt16(b, 0) : n == 4 ? BitConverter.ToInt32(b, 0) : BitConverter.ToInt64(b, 0);
                             if (tipo == 0x68) return (long)b[0];
-                            if (tipo == 0x6D) return n == 4 ? BitConverter.ToSingle(b, 0) : BitConverter.ToDouble(b, 0);
-                            if (tipo == 0x24) return new Guid(b).ToString();
-                            if (tipo == 0x6E) return (double)(n == 4 ? BitConverter.ToInt32(b, 0) : ((long)BitConverter.ToInt32(b, 0) << 32) | BitConverter.ToUInt32(b, 4)) / 10000.0;
-                            var fecha = n == 8
-                                ? new DateTime(1900, 1, 1).AddDays(BitConverter.ToInt32(b, 0)).AddTicks(BitConverter.ToUInt32(b, 4) * TimeSpan.TicksPerSecond / 300)
-                                : new DateTime(1900, 1, 1).AddDays(BitConverter.ToUInt16(b, 0)).AddMinutes(BitConverter.ToUInt16(b, 2));
-                            return TextoFecha(fecha);
+                            return TextoFecha(new DateTime(1900, 1, 1).AddDays(BitConverter.ToInt32(b, 0)).AddTicks(BitConverter.ToUInt32(b, 4) * TimeSpan.TicksPerSecond / 300));
                         }
-                    case 0x6A: case 0x6C:
+                    case 0x2B:
                         {
-                            B(); B(); int escala = B();
+                            int escala = B();
                             int n = B();
                             if (n == 0) return null;
                             var b = Bytes(n);
-                            var magnitud = new System.Numerics.BigInteger(b.Skip(1).Concat(new byte[] { 0 }).ToArray());
-                            return (double)((decimal)magnitud / (decimal)Math.Pow(10, escala)) * (b[0] == 1 ? 1 : -1);
-                        }
-                    case 0x28: case 0x29: case 0x2A: case 0x2B:
-                        {
-                            int escala = tipo == 0x28 ? 0 : B();
-                            int n = B();
-                            if (n == 0) return null;
-                            var b = Bytes(n);
-                            int largoHora = tipo == 0x28 ? 0 : (escala <= 2 ? 3 : escala <= 4 ? 4 : 5);
+                            int largoHora = escala <= 2 ? 3 : escala <= 4 ? 4 : 5;
                             long unidades = 0;
                             for (int i = largoHora - 1; i >= 0; i--) unidades = (unidades << 8) | b[i];
-                            var hora = TimeSpan.FromTicks(unidades * (long)Math.Pow(10, 7 - escala));
-                            if (tipo == 0x29) return hora.ToString("c", CultureInfo.InvariantCulture);
                             int dias = b[largoHora] | (b[largoHora + 1] << 8) | (b[largoHora + 2] << 16);
-                            var fecha = new DateTime(1, 1, 1).AddDays(dias).Add(hora);
-                            if (tipo == 0x2B)
-                            {
-                                var desfase = TimeSpan.FromMinutes(BitConverter.ToInt16(b, largoHora + 3));
-                                return new DateTimeOffset(fecha + desfase, desfase).ToString("yyyy-MM-dd HH:mm:ss.fffffffzzz", CultureInfo.InvariantCulture);
-                            }
-                            return TextoFecha(fecha);
+                            var fecha = new DateTime(1, 1, 1).AddDays(dias).AddTicks(unidades * (long)Math.Pow(10, 7 - escala));
+                            var desfase = TimeSpan.FromMinutes(BitConverter.ToInt16(b, largoHora + 3));
+                            return new DateTimeOffset(fecha + desfase, desfase).ToString("yyyy-MM-dd HH:mm:ss.fffffffzzz", CultureInfo.InvariantCulture);
                         }
-                    case 0xE7: case 0xEF: case 0xA7: case 0xAF: case 0xA5: case 0xAD:
+                    case 0xE7:
                         {
                             int maximo = U16();
-                            bool unicode = tipo == 0xE7 || tipo == 0xEF, binario = tipo == 0xA5 || tipo == 0xAD;
-                            if (!binario) Bytes(5);
-                            byte[] datos;
-                            if (maximo == 0xFFFF)
-                            {
-                                ulong total = BitConverter.ToUInt64(m, p); p += 8;
-                                if (total == ulong.MaxValue) return null;
-                                var ms = new MemoryStream();
-                                int trozo;
-                                while ((trozo = BitConverter.ToInt32(m, p)) != 0) { p += 4; ms.Write(Bytes(trozo), 0, trozo); }
-                                p += 4;
-                                datos = ms.ToArray();
-                            }
-                            else
+                            Bytes(5);
+                            if (maximo != 0xFFFF)
                             {
                                 int n = U16();
-                                if (n == 0xFFFF) return null;
-                                datos = Bytes(n);
+                                return n == 0xFFFF ? null : Encoding.Unicode.GetString(Bytes(n));
                             }
-                            if (binario) return datos;
-                            return unicode ? Encoding.Unicode.GetString(datos) : Encoding.Latin1.GetString(datos);
+                            ulong total = BitConverter.ToUInt64(m, p); p += 8;
+                            if (total == ulong.MaxValue) return null;
+                            var ms = new MemoryStream();
+                            int trozo;
+                            while ((trozo = BitConverter.ToInt32(m, p)) != 0) { p += 4; ms.Write(Bytes(trozo), 0, trozo); }
+                            p += 4;
+                            return Encoding.Unicode.GetString(ms.ToArray());
                         }
                     default:
                         throw new InvalidOperationException("Parameter type 0x" + tipo.ToString("X2") + " is not supported by the stand-in.");

@@ -47,19 +47,22 @@ namespace JalnoVo.Server.Controllers
         [HttpGet("GetDatosActivoFijoResponsable")]
         public async Task<List<ActivoFijo>> GetDatosActivoFijoResponsable(String unidad, String id)
         {
-            return await Consultar<ActivoFijo>("listadoActivosFijosxResponsable @unidad,@id", new { unidad = unidad, id = id });
+            var activos = await Consultar<ActivoFijo>("listadoActivosFijos @unidad", new { unidad = unidad });
+            return activos.Where(a => a.CEDULA == id).ToList();
         }
 
         [HttpGet("GetDatosActivoFijo")]
         public async Task<List<ActivoFijo>> GetDatosActivoFijo(String codigo, String unidad)
         {
-            return await Consultar<ActivoFijo>("datosActivoFijo @codigo,@unidad", new { codigo = codigo, unidad = unidad });
+            var activos = await Consultar<ActivoFijo>("listadoActivosFijos @unidad", new { unidad = unidad });
+            return activos.Where(a => a.ASSET_CODE == codigo).ToList();
         }
 
         [HttpGet("GetNotasActivoFijo")]
         public async Task<List<NotaActivoFijo>> GetNotasActivoFijo(String codigo, String unidad)
         {
-            return await Consultar<NotaActivoFijo>("notasActivoFijo @codigo,@unidad", new { codigo = codigo, unidad = unidad });
+            var notas = await Consultar<NotaActivoFijo>("todoNotasActivoFijo @unidad", new { unidad = unidad });
+            return notas.Where(n => n.ASSET_CODE == codigo).ToList();
         }
 
         [HttpGet("GetTodoNotasActivoFijo")]

@@ -62,11 +62,7 @@ namespace JalnoVo.Client.Auth
             {
                 foreach (var propiedad in json.RootElement.EnumerateObject())
                 {
-                    var tipo = propiedad.Name;
-                    var valores = propiedad.Value.ValueKind == JsonValueKind.Array
-                        ? propiedad.Value.EnumerateArray().Select(v => v.ToString()).Distinct()
-                        : new[] { propiedad.Value.ToString() };
-                    claims.AddRange(valores.Select(v => new Claim(tipo, v)));
+                    claims.Add(new Claim(propiedad.Name, propiedad.Value.ToString()));
                 }
             }
             return claims;
