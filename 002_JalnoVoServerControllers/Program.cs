@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Identity;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.FileProviders;
-using Microsoft.Extensions.Hosting;
 using System.IO;
 
 namespace JalnoVo.Server
@@ -32,10 +31,6 @@ namespace JalnoVo.Server
 
             var app = builder.Build();
 
-            if (app.Environment.IsDevelopment())
-            {
-                app.UseWebAssemblyDebugging();
-            }
             app.UseBlazorFrameworkFiles();
             app.UseStaticFiles();
             // Los archivos de los proveedores que guarda UploadController ([ARCHIVOS] carpeta), en /archivos.
