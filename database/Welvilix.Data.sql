@@ -106,6 +106,8 @@ AS
 BEGIN
 UPDATE SunSystemsData.dbo.EC1_SUPP SET STATUS = CAST(@estado AS int)
 WHERE SUPP_CODE = @idproveedor AND @unidad = 'EC1' AND @estado <> '-1';
+UPDATE SunSystemsData.dbo.FA1_SUPP SET STATUS = CAST(@estado AS int)
+WHERE SUPP_CODE = @idproveedor AND @unidad = 'FA1' AND @estado <> '-1';
 UPDATE SunSystemsData.dbo.EC1_SUPP SET EXPIRY_DATE = getdate()
 WHERE SUPP_CODE = @idproveedor AND @unidad = 'EC1' AND @estado = '-1';
 UPDATE SunSystemsData.dbo.EC1_SUPP

@@ -34,11 +34,11 @@ namespace JalnoVo.Tests
             return (string)JObject.Parse(await respuesta.Content.ReadAsStringAsync())["completed"];
         }
 
-        private async Task<Proveedor> Proveedor(string nit) => (await s.Get<List<Proveedor>>("Proveedor/GetTodoProveedor?unidad=EC1")).Single(p => p.IdNitCc == nit);
+        private async Task<Proveedor> Proveedor(string nit, string unidad = "EC1") => (await s.Get<List<Proveedor>>("Proveedor/GetTodoProveedor?unidad=" + unidad)).Single(p => p.IdNitCc == nit);
 
-        private async Task<string> CambiarEstado(string nit, string estado)
+        private async Task<string> CambiarEstado(string nit, string estado, string unidad = "EC1")
         {
-            var respuesta = await s.Http.PostAsJsonAsync("Proveedor/PostActualizarEstadoProveedor/" + nit + "/" + estado + "/EC1", "ok");
+            var respuesta = await s.Http.PostAsJsonAsync("Proveedor/PostActualizarEstadoProveedor/" + nit + "/" + estado + "/" + unidad, "ok");
             return (string)JObject.Parse(await respuesta.Content.ReadAsStringAsync())["respuesta"];
         }
 
@@ -75,6 +75,12 @@ namespace JalnoVo.Tests
             Assert.Equal("ok", await CambiarEstado(proveedor.IdNitCc, activo.CodigoEstadoProveedorSS));
             proveedor = await Proveedor("1790099887001");
             Assert.Equal(("Activo", "Habilitado", "2030-03-31"), (proveedor.EstadoProveedor, proveedor.EstadoProveedor2, proveedor.VencimientoProveedor));
+
+            // Los proveedores de FA1 (compras) cambian de estado en su propia tabla.
+            Assert.Equal("Activo", (await Proveedor("901234567", "FA1")).EstadoProveedor);
+            Assert.Equal("ok", await CambiarEstado("901234567", "3", "FA1"));
+            proveedor = await Proveedor("901234567", "FA1");
+            Assert.Equal(("Inactivo", "Bloqueado"), (proveedor.EstadoProveedor, proveedor.EstadoProveedor2));
         }
 
         [Fact]
