@@ -95,7 +95,7 @@ namespace JalnoVo.Tests
         }
 
         /// <summary>El localStorage del navegador, para el proveedor de autenticación del cliente.</summary>
-        private sealed class LocalStorage : IJSRuntime
+        private sealed class LocalStorage : IJSInProcessRuntime
         {
             private readonly Dictionary<string, string> datos = new Dictionary<string, string>();
 
@@ -109,6 +109,8 @@ namespace JalnoVo.Tests
             }
 
             public ValueTask<TValue> InvokeAsync<TValue>(string identifier, CancellationToken cancellationToken, object[] args) => InvokeAsync<TValue>(identifier, args);
+
+            public TResult Invoke<TResult>(string identifier, params object[] args) => InvokeAsync<TResult>(identifier, args).Result;
         }
     }
 }

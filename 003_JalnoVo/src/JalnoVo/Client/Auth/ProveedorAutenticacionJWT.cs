@@ -24,10 +24,12 @@ namespace JalnoVo.Client.Auth
             this.js = js;
         }
 
-        public override async Task<AuthenticationState> GetAuthenticationStateAsync()
+        // Se lee sin esperar (WebAssembly es en proceso): una lectura pendiente al abrir la aplicación en /logout
+        // terminaba después de la salida y los AuthorizeView volvían a mostrar al usuario.
+        public override Task<AuthenticationState> GetAuthenticationStateAsync()
         {
-            var token = await js.InvokeAsync<string>("localStorage.getItem", TOKENKEY);
-            return ConstruirAuthenticationState(token);
+            var token = ((IJSInProcessRuntime)js).Invoke<string>("localStorage.getItem", TOKENKEY);
+            return Task.FromResult(ConstruirAuthenticationState(token));
         }
 
         public async Task Login(string token)
