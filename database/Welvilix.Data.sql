@@ -1,6 +1,7 @@
 -- Catálogo Welvilix.Data del programa: proveedores (/welvilix), sus archivos (UploadController) y el flujo
 -- de procesos de compras (/Flujo). Los proveedores, su estado y su vigencia están en las tablas del ERP
--- (SunSystemsData.dbo.<UNIDAD>_SUPP y <UNIDAD>_ADDR); hoy solo EC1 tiene esas tablas.
+-- (SunSystemsData.dbo.<UNIDAD>_SUPP y <UNIDAD>_ADDR): EC1 las tiene con vigencia; FA1 (compras) solo
+-- <UNIDAD>_SUPP, sin dirección ni vigencia.
 IF DB_ID('Welvilix.Data') IS NULL CREATE DATABASE [Welvilix.Data];
 GO
 USE [Welvilix.Data];
@@ -99,8 +100,8 @@ JOIN EstadosProveedores d ON d.IdEstadoProveedor = t.IdEstadoDestino
 WHERE o.NombreEstadoProveedor = @estadoActual
 ORDER BY d.IdEstadoProveedor;
 GO
--- @estado: el código SunSystems del nuevo estado; '-1' ("Validar") deja el estado y pone la vigencia a un
--- año desde hoy (primero hoy, luego el año siguiente; un 29 de febrero pasa al 28).
+-- @estado: el código SunSystems del nuevo estado (EC1 y FA1); '-1' ("Validar", solo EC1) deja el estado y pone
+-- la vigencia a un año desde hoy (primero hoy, luego el año siguiente; un 29 de febrero pasa al 28).
 CREATE PROCEDURE actualizarEstadoProveedor @idproveedor nvarchar(20), @estado nvarchar(5), @unidad nvarchar(5)
 AS
 BEGIN
