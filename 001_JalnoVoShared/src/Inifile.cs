@@ -22,9 +22,9 @@ namespace JalnoVo.Shared
         }
 
         /// <summary>
-        /// Setting this clears the path to null when the file does not exist, and mostrar then
-        /// finds no keys. Setting it again on the same instance re-adds every key to the
-        /// dictionary, which throws on the first duplicate.
+        /// Setting this clears the keys read before, and the path to null when the file does not
+        /// exist, and mostrar then finds no keys. Setting it again on the same instance re-reads
+        /// the file.
         /// </summary>
         public string elarchivo
         {
@@ -35,6 +35,7 @@ namespace JalnoVo.Shared
             set
             {
                 _archivo = null;
+                diccionario.Clear();
                 if (File.Exists(value))
                 {
                     _archivo = value;
@@ -55,7 +56,7 @@ namespace JalnoVo.Shared
                         while ((linea = leer.ReadLine()) != null)
                         {
                             // Empty lines are skipped, but a line of only spaces is not, and it
-                            // falls through with no section header or "=".
+                            // falls through with no section header or "=", so it adds nothing.
                             if (linea.Length == 0) continue;
 
                             // A null or empty comment prefix turns comment skipping off, since
@@ -91,11 +92,10 @@ namespace JalnoVo.Shared
                                 valor = linea.Substring(indiceComenta + 1).Trim();
 
                                 //remove any quotes around the element
-                                if (valor.StartsWith("\"") && valor.EndsWith("\""))
+                                if (valor.Length > 1 && valor.StartsWith("\"") && valor.EndsWith("\""))
                                 {
                                     // Strips one pair of outer quotes: "\"x\"" becomes "x". A
-                                    // value that is a single quote character passes both tests and
-                                    // throws here, because the length is 1.
+                                    // value that is a single quote character is kept as it is.
                                     valor = valor.Substring(1, valor.Length - 2);
                                 }
                             }
@@ -105,6 +105,8 @@ namespace JalnoVo.Shared
                             {
                                 clave = seccion + "-" + opcionvar;
                                 diccionario.Add(clave, valor);
+                                // Cleared so a following line without "=" does not add this option again.
+                                opcionvar = "";
                             }
                         }
                     }

@@ -26,9 +26,10 @@ namespace JalnoVo.Tests
         }
 
         [Fact]
-        public void SeSaltanComentariosYSeCortaEnElPrimerIgual()
+        public void SeSaltanComentariosYLineasSinIgualYSeCortaEnElPrimerIgual()
         {
-            var ini = Leer("[A]\n;x=comentario\nclave=b=c\ncomillas=\"con espacio \"\n");
+            // Una línea de espacios o sin "=" después de una clave no la vuelve a agregar.
+            var ini = Leer("[A]\n;x=comentario\nclave=b=c\n   \nsin igual\ncomillas=\"con espacio \"\n");
             Assert.Equal("b=c", ini.mostrar("A", "clave"));
             Assert.Equal("con espacio ", ini.mostrar("A", "comillas"));
             Assert.Throws<KeyNotFoundException>(() => ini.mostrar("A", ";x"));
