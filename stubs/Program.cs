@@ -1,5 +1,5 @@
 // Inicia los stand-ins de stubs/ con lo que dice el config.ini del servidor: SQL Server ([CONN] servidor,
-// usuario, contrasena), SunSystems Connect ([SS] ssc) y SMTP ([MAIL] smtp, puerto 465, mail, password).
+// usuario, contrasena), SunSystems Connect ([SS] ssc) y SMTP ([MAIL] smtp, puerto, mail, password).
 // Los datos quedan en .datos/ en la raíz del repositorio (fuera de git).
 using JalnoVo.Shared;
 using System;
@@ -32,7 +32,7 @@ namespace JalnoVo.Stubs
             s.SqlServer.Start();
             s.SunSystemsConnect = new SunSystemsConnectStandIn(config.mostrar("SS", "ssc"), Path.Combine(raiz, "stubs", "sunsystems", "ssc-usuarios.txt"));
             s.SunSystemsConnect.Start();
-            s.Smtp = new SmtpStandIn(config.mostrar("MAIL", "smtp"), 465, config.mostrar("MAIL", "mail"), config.mostrar("MAIL", "password"), s.CarpetaCorreo);
+            s.Smtp = new SmtpStandIn(config.mostrar("MAIL", "smtp"), int.Parse(config.mostrar("MAIL", "puerto")), config.mostrar("MAIL", "mail"), config.mostrar("MAIL", "password"), s.CarpetaCorreo);
             s.Smtp.Start();
             return s;
         }

@@ -63,8 +63,8 @@ namespace JalnoVo.Server.Controllers
             }
         }
 
-        [HttpGet("GetUsuarioSS")]
-        public async Task<UserInfo> GetUsuarioSS(String usuarioss, String passwordss, String metodo)
+        [HttpPost("GetUsuarioSS")]
+        public async Task<UserInfo> GetUsuarioSS([FromForm] String usuarioss, [FromForm] String passwordss, [FromForm] String metodo)
         {
             if (passwordss == null || passwordss == "") { 
                 passwordss = "|"; 
@@ -107,8 +107,8 @@ namespace JalnoVo.Server.Controllers
 
                 if (migrados.Count() != 0)
                 { //si existe en la tabla de la migracion
-                    if (nuevo.BorradoUsuario == 0 || nuevo.EstadoUsuario == 0)
-                    {//si no esta borrado o no esta inactivo en sage
+                    if (nuevo.BorradoUsuario == 0 && nuevo.EstadoUsuario == 0)
+                    {//si no esta borrado y no esta inactivo en sage
                         //Metodo 1
                         sql = "exec sp_CCue_CuentasWebService @Url,@HttpMethod,@SoapAction,@Payload";
                         var parameters1 = new { Url = ssc, HttpMethod = "soap", SoapAction = "Authenticate", Payload = payload };
@@ -160,13 +160,20 @@ namespace JalnoVo.Server.Controllers
             }
         }
 
-        [HttpGet("CambioPassword")]
-        public async Task<ActionResult<UserToken>> CambioPassword(String user, String password)
+        [HttpPost("CambioPassword")]
+        public async Task<ActionResult<UserToken>> CambioPassword([FromForm] String user, [FromForm] String password)
         {
             UserToken control = new UserToken();
             var usr = await _userManager.FindByNameAsync(user);
             if (usr == null) {
                 control.Token = "404";
+                control.ValidaPassword = false;
+                return control;
+            }
+            //la nueva contraseña es la de SunSystems: se cambia solo si SunSystems la acepta para el usuario
+            if ((await GetUsuarioSS(user, password, "login")).Status != 1)
+            {
+                control.Token = "401";
                 control.ValidaPassword = false;
                 return control;
             }
@@ -186,8 +193,8 @@ namespace JalnoVo.Server.Controllers
             }
         }
 
-        [HttpGet("Login")]
-        public async Task<ActionResult<UserToken>> Login(String user, String password)
+        [HttpPost("Login")]
+        public async Task<ActionResult<UserToken>> Login([FromForm] String user, [FromForm] String password)
         {
             UserInfo userInfo = new UserInfo();
             userInfo.UserName = user;

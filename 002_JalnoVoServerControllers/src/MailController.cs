@@ -39,6 +39,9 @@ namespace JalnoVo.Server.Controllers
                 message.To.Add(new MailboxAddress("", mailDestino));
                 message.Subject = "Compras";
                 BodyBuilder buider = new BodyBuilder();
+                empleado = System.Security.SecurityElement.Escape(empleado);
+                activo = System.Security.SecurityElement.Escape(activo);
+                novedad = System.Security.SecurityElement.Escape(novedad);
                 if (novedad == "COTIZACION")
                 {
                     buider.HtmlBody = "Buen día " + empleado + "<br/><br/>Se generaron COTIZACIONES de la Requisición " + activo + ", en el adjunto encontrará mayor información.<br/><br/>";
@@ -60,7 +63,7 @@ namespace JalnoVo.Server.Controllers
 
                 using (var cliente = new SmtpClient())
                 {
-                    await cliente.ConnectAsync(smtp, 465, MailKit.Security.SecureSocketOptions.Auto);
+                    await cliente.ConnectAsync(smtp, int.Parse(puerto), MailKit.Security.SecureSocketOptions.Auto);
                     await cliente.AuthenticateAsync(mail, password);
                     await cliente.SendAsync(message);
                     await cliente.DisconnectAsync(true);

@@ -123,7 +123,7 @@ namespace JalnoVo.Server.Controllers
             return ph.ToList();
 
         }
-        [HttpGet("CambioProveedor")]
+        [HttpPut("CambioProveedor")]
         public async Task<List<PO>> CambioProveedor(string proveedor, string idPO)
         {
 
@@ -206,7 +206,7 @@ namespace JalnoVo.Server.Controllers
             }
             catch(Exception ex)
             {
-            return Ok(new { respuesta = "error" + ex });
+            return StatusCode(500, new { respuesta = "error" });
             }
         }
     }

@@ -80,6 +80,9 @@ namespace JalnoVo.Tests
             var correo = Assert.Single(correos, c => c.To.Mailboxes.Any(m => m.Address == "jhuaman@minozo.local") && c.HtmlBody.Contains("Laptop HP ProBook"));
             Assert.Contains("Jorge Huamán Torres", correo.HtmlBody);
             Assert.Contains("cuya novedad: En reparación", correo.HtmlBody);
+            // Los datos van como texto en el HTML del correo.
+            Assert.Equal("1", (await s.Get<MailResult>("Mail/EnvioMail?mailDestino=jhuaman@minozo.local&empleado=" + Uri.EscapeDataString("Ventas & Compras <Lima>") + "&activo=AF0003&novedad=En uso")).Valida);
+            Assert.Contains(Directory.GetFiles(s.StandIns.CarpetaCorreo, "*.eml").Select(f => MimeMessage.Load(f)), c => c.HtmlBody.Contains("Buen día Ventas &amp; Compras &lt;Lima&gt;<br/>"));
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Http.Json;
 using System.Threading.Tasks;
 using JalnoVo.Shared;
 using MimeKit;
@@ -61,10 +62,13 @@ namespace JalnoVo.Tests
 
             // La lista de proveedores de la unidad de donde la página toma el nuevo.
             Assert.Contains(await s.Get<List<Proveedor>>("Proveedor/GetTodoProveedor?unidad=FA1"), p => p.IdNitCc == "900456789");
-            var cambio = Assert.Single(await s.Get<List<PO>>("Proveedor/CambioProveedor?proveedor=900456789&idPO=CO-000203"));
+            var cambio = Assert.Single(await (await s.Http.PutAsync("Proveedor/CambioProveedor?proveedor=900456789&idPO=CO-000203", null)).Content.ReadFromJsonAsync<List<PO>>());
             Assert.Equal("900456789", cambio.SUPP_CODE_ORDER_ADDR);
             Assert.Equal("900456789 - Servicios Integrales del Norte S.A.S.", cambio.SUPP_NAME);
             Assert.Equal(cambio.SUPP_NAME, (await Lista("CO")).Single(p => p.PO_TXN_REF == "CO-000203").SUPP_NAME);
+            // Un GET (un enlace, una imagen) no cambia el proveedor.
+            await s.Http.GetAsync("Proveedor/CambioProveedor?proveedor=800100200&idPO=CO-000203");
+            Assert.Equal("900456789", Assert.Single(await s.Get<List<PO>>("Proveedor/GetPOId?id=CO-000203")).SUPP_CODE_ORDER_ADDR);
 
             // Generar: el contrato de la cotización y el correo CONTRATO.
             var demanda = Assert.Single(await s.Get<List<PO>>("Proveedor/GetPOCtCoRqId?id=CO-000203&tipo=CO"));

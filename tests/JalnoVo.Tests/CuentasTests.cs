@@ -18,9 +18,13 @@ namespace JalnoVo.Tests
         private readonly ServidorFixture s;
         public CuentasTests(ServidorFixture s) { this.s = s; }
 
+        private Task<UserInfo> UsuarioSS(string usuario, string password, string metodo) => s.Post<UserInfo>("Cuentas/GetUsuarioSS", new Dictionary<string, string> { ["usuarioss"] = usuario, ["passwordss"] = password, ["metodo"] = metodo });
+        private Task<UserToken> Ingresar(string usuario, string password) => s.Post<UserToken>("Cuentas/Login", new Dictionary<string, string> { ["user"] = usuario, ["password"] = password });
+        private Task<UserToken> CambiarPassword(string usuario, string password) => s.Post<UserToken>("Cuentas/CambioPassword", new Dictionary<string, string> { ["user"] = usuario, ["password"] = password });
+
         private async Task Registrar(string usuario, string password, string paises)
         {
-            var ss = await s.Get<UserInfo>($"Cuentas/GetUsuarioSS?usuarioss={usuario}&passwordss={password}&metodo=crear");
+            var ss = await UsuarioSS(usuario, password, "crear");
             var respuesta = await s.Http.PostAsJsonAsync("Cuentas/Crear", new UserInfo { UserName = usuario, Email = ss.Email, Password = password, NombreUsuario = ss.NombreUsuario, PaisUsuario = paises });
             Assert.True(respuesta.IsSuccessStatusCode);
         }
@@ -30,12 +34,12 @@ namespace JalnoVo.Tests
         {
             var paises = await s.Get<List<Pais>>("Cuentas/GetPaises");
             Assert.Contains(paises, p => p.NombrePais == "Colombia" && p.Unidades.Contains("FA1"));
-            var ss = await s.Get<UserInfo>("Cuentas/GetUsuarioSS?usuarioss=ADMIN&passwordss=Admin.2026&metodo=crear");
+            var ss = await UsuarioSS("ADMIN", "Admin.2026", "crear");
             Assert.Equal(1, ss.Status);
             Assert.Equal("Administrador JalnoVo", ss.NombreUsuario);
             Assert.Equal("admin@jalnovo.local", ss.Email);
             await Registrar("ADMIN", "Admin.2026", "FA1, CO1");
-            var otraVez = await s.Get<UserInfo>("Cuentas/GetUsuarioSS?usuarioss=ADMIN&passwordss=Admin.2026&metodo=crear");
+            var otraVez = await UsuarioSS("ADMIN", "Admin.2026", "crear");
             Assert.Equal("existe", otraVez.Respuesta);
             var info = await s.Get<List<UserInfo>>("Cuentas/GetInfoUsuario?usuario=ADMIN");
             Assert.Equal("FA1, CO1", Assert.Single(info).PaisUsuario);
@@ -45,13 +49,16 @@ namespace JalnoVo.Tests
         [Fact]
         public async Task LasRespuestasDeSunSystemsQueLaPaginaDeIngresoDistingue()
         {
-            Assert.Equal("vacio", (await s.Get<UserInfo>("Cuentas/GetUsuarioSS?usuarioss=NADIE&passwordss=x&metodo=login")).Respuesta);
-            Assert.Equal(1, (await s.Get<UserInfo>("Cuentas/GetUsuarioSS?usuarioss=BORRADO&passwordss=Borrado.3&metodo=login")).BorradoUsuario);
-            Assert.Equal(1, (await s.Get<UserInfo>("Cuentas/GetUsuarioSS?usuarioss=BLOQUEADO&passwordss=Bloqueado.4&metodo=login")).EstadoUsuario);
-            var errada = await s.Get<UserInfo>("Cuentas/GetUsuarioSS?usuarioss=JGOMEZ&passwordss=otra&metodo=login");
+            Assert.Equal("vacio", (await UsuarioSS("NADIE", "x", "login")).Respuesta);
+            // Borrado o bloqueado en SunSystems: no se autentica aunque la contraseña sea la suya.
+            var borrado = await UsuarioSS("BORRADO", "Borrado.3", "login");
+            Assert.Equal((1, null), (borrado.BorradoUsuario, borrado.Status));
+            var bloqueado = await UsuarioSS("BLOQUEADO", "Bloqueado.4", "login");
+            Assert.Equal((1, null), (bloqueado.EstadoUsuario, bloqueado.Status));
+            var errada = await UsuarioSS("JGOMEZ", "otra", "login");
             Assert.Equal(0, errada.Status);
             Assert.Contains("invalid", errada.Respuesta);
-            var vacia = await s.Get<UserInfo>("Cuentas/GetUsuarioSS?usuarioss=JGOMEZ&passwordss=&metodo=login");
+            var vacia = await UsuarioSS("JGOMEZ", "", "login");
             Assert.Equal(0, vacia.Status);
         }
 
@@ -59,8 +66,8 @@ namespace JalnoVo.Tests
         public async Task IngresoConTokenYSalida()
         {
             await Registrar("MPEREZ", "Compras.1", "PE1");
-            Assert.Equal(1, (await s.Get<UserInfo>("Cuentas/GetUsuarioSS?usuarioss=MPEREZ&passwordss=Compras.1&metodo=login")).Status);
-            var token = await s.Get<UserToken>("Cuentas/Login?user=MPEREZ&password=Compras.1");
+            Assert.Equal(1, (await UsuarioSS("MPEREZ", "Compras.1", "login")).Status);
+            var token = await Ingresar("MPEREZ", "Compras.1");
             Assert.NotEqual("400", token.Token);
 
             var proveedor = new ProveedorAutenticacionJWT(new LocalStorage());
@@ -70,7 +77,7 @@ namespace JalnoVo.Tests
             Assert.Equal("MPEREZ", estado.User.Identity.Name);
             await proveedor.Logout();
             Assert.False((await proveedor.GetAuthenticationStateAsync()).User.Identity.IsAuthenticated);
-            Assert.Equal("400", (await s.Get<UserToken>("Cuentas/Login?user=MPEREZ&password=mala")).Token);
+            Assert.Equal("400", (await Ingresar("MPEREZ", "mala")).Token);
         }
 
         [Fact]
@@ -86,12 +93,15 @@ namespace JalnoVo.Tests
         [Fact]
         public async Task CambioDePassword()
         {
-            await Registrar("JGOMEZ", "Tesoreria.2", "CO1");
-            Assert.Equal("404", (await s.Get<UserToken>("Cuentas/CambioPassword?user=NADIE&password=Nueva.123")).Token);
-            Assert.Equal("400", (await s.Get<UserToken>("Cuentas/CambioPassword?user=JGOMEZ&password=corta")).Token);
-            Assert.Equal("200", (await s.Get<UserToken>("Cuentas/CambioPassword?user=JGOMEZ&password=Nueva.123")).Token);
-            Assert.Equal("400", (await s.Get<UserToken>("Cuentas/Login?user=JGOMEZ&password=Tesoreria.2")).Token);
-            Assert.NotEqual("400", (await s.Get<UserToken>("Cuentas/Login?user=JGOMEZ&password=Nueva.123")).Token);
+            // Registrado con la contraseña que tenía antes en SunSystems, que ahora es Tesoreria.2.
+            Assert.True((await s.Http.PostAsJsonAsync("Cuentas/Crear", new UserInfo { UserName = "JGOMEZ", Email = "jgomez@jalnovo.local", Password = "Anterior.1", PaisUsuario = "CO1" })).IsSuccessStatusCode);
+            Assert.Equal("404", (await CambiarPassword("NADIE", "Nueva.123")).Token);
+            // Solo la contraseña que SunSystems acepta para el usuario.
+            Assert.Equal("401", (await CambiarPassword("JGOMEZ", "Nueva.123")).Token);
+            Assert.NotEqual("400", (await Ingresar("JGOMEZ", "Anterior.1")).Token);
+            Assert.Equal("200", (await CambiarPassword("JGOMEZ", "Tesoreria.2")).Token);
+            Assert.Equal("400", (await Ingresar("JGOMEZ", "Anterior.1")).Token);
+            Assert.NotEqual("400", (await Ingresar("JGOMEZ", "Tesoreria.2")).Token);
         }
 
         /// <summary>El localStorage del navegador, para el proveedor de autenticación del cliente.</summary>

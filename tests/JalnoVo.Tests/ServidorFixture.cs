@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Net.Http.Json;
@@ -42,6 +43,9 @@ namespace JalnoVo.Tests
         }
 
         public Task<T> Get<T>(string url) => Http.GetFromJsonAsync<T>(url);
+
+        /// <summary>Un POST de formulario, como envían las páginas las contraseñas.</summary>
+        public async Task<T> Post<T>(string url, Dictionary<string, string> campos) => await (await Http.PostAsync(url, new FormUrlEncodedContent(campos))).EnsureSuccessStatusCode().Content.ReadFromJsonAsync<T>();
 
         public void Dispose()
         {

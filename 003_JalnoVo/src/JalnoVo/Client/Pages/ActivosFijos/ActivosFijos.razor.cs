@@ -452,7 +452,7 @@ namespace JalnoVo.Client.Pages.ActivosFijos
         }
         private async Task CargarInfoUsuario(string pUsuario)
         {
-            usuarioInfo = await Http.GetFromJsonAsync<List<UserInfo>>("Cuentas/GetInfoUsuario?usuario=" + pUsuario);
+            usuarioInfo = await Http.GetFromJsonAsync<List<UserInfo>>("Cuentas/GetInfoUsuario?usuario=" + Uri.EscapeDataString(pUsuario));
         }
         private async Task ValidarConexion()
         {
@@ -504,9 +504,14 @@ namespace JalnoVo.Client.Pages.ActivosFijos
         /// </summary>
         private async Task ValorUnidadCambiada()
         {
-            // Cleared first so the export and RowExpand never use the previous unit's assets once
-            // a new unit is chosen.
+            // Cleared first so the export, RowExpand, the groups, the employees and the totals never
+            // show the previous unit's data once a new unit is chosen.
             activosFijos = null;
+            grupoActivoFijo = null;
+            datosActivoFijoResponsable = null;
+            empleadosActivoFijo = new();
+            suma = 0;
+            cantidad = 0;
             if (unidadCode != "NADA")
             {
                 await CargarUnidades(usuarioInfo[0].PaisUsuario);
@@ -556,7 +561,7 @@ namespace JalnoVo.Client.Pages.ActivosFijos
 
         /// <summary>
         /// Exports every asset of the current unit regardless of the active view or grid filters.
-        /// activosFijos is null until a unit has been loaded.
+        /// activosFijos is null until a unit has been loaded, and the file then has only the header.
         /// </summary>
         private void ExportarExcel()
         {
@@ -568,7 +573,7 @@ namespace JalnoVo.Client.Pages.ActivosFijos
                 // LoadFromCollection with true writes the property names of the anonymous type as
                 // the header row, so renaming a property renames the Excel column.
                 var datos = worksheet.Cells["A1:A1"].LoadFromCollection(
-                (from item in activosFijos
+                (from item in activosFijos ?? Enumerable.Empty<ActivoFijo>()
                  select new
                  {
                      COMPRA = item.ASSET_CODE,

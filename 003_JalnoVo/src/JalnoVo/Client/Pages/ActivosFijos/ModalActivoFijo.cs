@@ -24,7 +24,7 @@ namespace JalnoVo.Client.Pages.ActivosFijos
     /// Both route segments are required. They feed every data request on the page.
     /// </summary>
     [Route("/modalactivofijo/{activoFijoCode}/{unidadCode}")]
-    public class ModalActivoFijo : ComponentBase
+    public class ModalActivoFijo : ComponentBase, IDisposable
     {
         [Inject]
         NavigationManager NavigationManager { get; set; }
@@ -339,6 +339,8 @@ namespace JalnoVo.Client.Pages.ActivosFijos
             // Only one pending insert row is allowed: this non-null reference disables the
             // "Agregar Novedad" button until SaveRow or CancelEdit clears it.
             notaToInsert = new NotaActivoFijo();
+            // The edit fields are shared by every row in edit, so a new note starts empty.
+            idEmpleado = null; idEstado = null; fecIni = null; fecFin = null; descripcion = null;
             await notasGrid.InsertRow(notaToInsert);
         }
 
@@ -381,10 +383,11 @@ namespace JalnoVo.Client.Pages.ActivosFijos
                     await CargarTodoNotasActivoFijo(unidadCode);
                     //Realiza el envío del mail
                     await CargarEmpleado(datosActivoFijo[0].CEDULA, unidadCode);
-                    await ValidarMail(empleado[0].EMAIL, empleado[0].NAME, datosActivoFijo[0].S_HEAD, datosActivoFijo[0].ESTADO);
+                    if (empleado.Count > 0) await ValidarMail(empleado[0].EMAIL, empleado[0].NAME, datosActivoFijo[0].S_HEAD, datosActivoFijo[0].ESTADO);
 
                     // The mail service answers "1" when the mail was sent; any other value is the error.
-                    if (valida.Valida != "1")
+                    // With no employee found for the responsible there is no one to mail.
+                    if (empleado.Count == 0 || valida.Valida != "1")
                     {
                         await JS.MostrarMensaje("Información", "Se actualizó la Información del Activo Fijo, pero no fue posible enviar el mail", IJSExtensions.TipoMensajeSweetAlert.error);
                     }
@@ -420,8 +423,8 @@ namespace JalnoVo.Client.Pages.ActivosFijos
             // it, and notaToInsert was cleared above so the add button returns.
             notasGrid.CancelEditRow(nota);
             JS.MostrarMensaje("Información", "SE CANCELO", IJSExtensions.TipoMensajeSweetAlert.info);
-            // Each cancel adds another Close subscription, so the next dialog close runs Close
-            // once per subscription made.
+            // Close stays subscribed once, however many times a row is cancelled.
+            DialogService.OnClose -= Close;
             DialogService.OnClose += Close;
         }
 
@@ -474,9 +477,9 @@ namespace JalnoVo.Client.Pages.ActivosFijos
         //Guarda la Nueva NOTA del ACTIVO FIJO
         async Task SaveNotaActivoFijo(string pUnidad, string pIdAF, string pIdEmpleado, string pIdEstado, string pFecIni, string pFechaFin, string pDescripcion)
         {
-            // Dates and description travel as query parameters. An unselected date is sent as an
-            // empty value.
-            List<Insercion> respuesta = await Http.GetFromJsonAsync<List<Insercion>>("ActivosFijos/SaveNotaActivoFijo?unidad=" + pUnidad + "&idAF=" + pIdAF + "&idEmpleado=" + pIdEmpleado + "&idEstado=" + pIdEstado + "&fecIni=" + pFecIni + "&fecFin=" + pFechaFin + "&descripcion=" + pDescripcion);
+            // Dates and description travel as query parameters, the description escaped as the user
+            // typed it. An unselected date is sent as an empty value.
+            List<Insercion> respuesta = await Http.GetFromJsonAsync<List<Insercion>>("ActivosFijos/SaveNotaActivoFijo?unidad=" + pUnidad + "&idAF=" + pIdAF + "&idEmpleado=" + pIdEmpleado + "&idEstado=" + pIdEstado + "&fecIni=" + pFecIni + "&fecFin=" + pFechaFin + "&descripcion=" + Uri.EscapeDataString(pDescripcion ?? ""));
             resultado = respuesta;
         }
 
@@ -508,9 +511,16 @@ namespace JalnoVo.Client.Pages.ActivosFijos
             await CargarEmpleadosActivoFijo(unidadCode);
             
             // The dialog service events are subscribed after the initial data loads. Close reloads
-            // this asset whenever any dialog it raises closes, such as the employee detail.
+            // this asset whenever any dialog it raises closes, such as the employee detail. Dispose
+            // removes them when this dialog closes.
             DialogService.OnOpen += Open;
             DialogService.OnClose += Close;
+        }
+
+        public void Dispose()
+        {
+            DialogService.OnOpen -= Open;
+            DialogService.OnClose -= Close;
         }
 
         async void Open(string title, Type type, Dictionary<string, object> parameters, DialogOptions options)

@@ -8,6 +8,7 @@ using Microsoft.JSInterop;
 using Radzen;
 using Radzen.Blazor;
 using System;
+using System.Collections.Generic;
 using System.Linq.Expressions;
 using System.Net.Http;
 using System.Net.Http.Json;
@@ -172,7 +173,8 @@ namespace JalnoVo.Client.Pages.Auth
 
     private async Task UsuarioSS()
         {
-            UserInfo value = await Http.GetFromJsonAsync<UserInfo>($"Cuentas/GetUsuarioSS?usuarioss={Uri.EscapeDataString(userInfo.UserName ?? "")}&passwordss={Uri.EscapeDataString(userInfo.Password ?? "")}&metodo=login");
+            var campos = new FormUrlEncodedContent(new Dictionary<string, string> { ["usuarioss"] = userInfo.UserName ?? "", ["passwordss"] = userInfo.Password ?? "", ["metodo"] = "login" });
+            UserInfo value = await (await Http.PostAsync("Cuentas/GetUsuarioSS", campos)).EnsureSuccessStatusCode().Content.ReadFromJsonAsync<UserInfo>();
             userInfoSS = value;
         }
 
@@ -260,7 +262,8 @@ namespace JalnoVo.Client.Pages.Auth
             string username = userInfo.UserName;
             string password = userInfo.Password;
 
-            UserToken value = await Http.GetFromJsonAsync<UserToken>($"Cuentas/Login?user={Uri.EscapeDataString(username ?? "")}&password={Uri.EscapeDataString(password ?? "")}");
+            var campos = new FormUrlEncodedContent(new Dictionary<string, string> { ["user"] = username ?? "", ["password"] = password ?? "" });
+            UserToken value = await (await Http.PostAsync("Cuentas/Login", campos)).EnsureSuccessStatusCode().Content.ReadFromJsonAsync<UserToken>();
             valida = value;
             Console.WriteLine(valida);
 
@@ -278,7 +281,10 @@ namespace JalnoVo.Client.Pages.Auth
                     await JS.MostrarMensaje("Información", "El usuario no está registrado en la aplicación o revise que los datos son correctos", IJSExtensions.TipoMensajeSweetAlert.error);
 
                 }
-                await JS.MostrarMensaje("Información", "Se produjo un error al autenticarse el usuario en la aplicación, verifique que el Usuario este registrado en la app, que la contraseña de SunSystems no haya cambiado y/o que los datos son correctos", IJSExtensions.TipoMensajeSweetAlert.error);
+                else
+                {
+                    await JS.MostrarMensaje("Información", "Se produjo un error al autenticarse el usuario en la aplicación, verifique que el Usuario este registrado en la app, que la contraseña de SunSystems no haya cambiado y/o que los datos son correctos", IJSExtensions.TipoMensajeSweetAlert.error);
+                }
             }
             loading = false;
         }

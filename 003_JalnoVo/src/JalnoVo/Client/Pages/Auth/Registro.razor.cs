@@ -292,7 +292,8 @@ namespace JalnoVo.Client.Pages.Auth
 
         private async Task UsuarioSS()
         {
-            var dataP = await Http.GetFromJsonAsync<JalnoVo.Shared.UserInfo>($"Cuentas/GetUsuarioSS?usuarioss={Uri.EscapeDataString(this.userInfo.UserName ?? "")}&passwordss={Uri.EscapeDataString(this.userInfo.Password ?? "")}&metodo=crear");
+            var campos = new FormUrlEncodedContent(new Dictionary<string, string> { ["usuarioss"] = this.userInfo.UserName ?? "", ["passwordss"] = this.userInfo.Password ?? "", ["metodo"] = "crear" });
+            var dataP = await (await Http.PostAsync("Cuentas/GetUsuarioSS", campos)).EnsureSuccessStatusCode().Content.ReadFromJsonAsync<JalnoVo.Shared.UserInfo>();
             userInfoSS = dataP;
         }
 
@@ -323,8 +324,19 @@ namespace JalnoVo.Client.Pages.Auth
         async Task validarSS()
         {
             userInfoSS = null;
+            // Guardar queda deshabilitado hasta que esta validación sea exitosa.
+            mostrar = true;
             loading2 = true;
-            await UsuarioSS();
+            try
+            {
+                await UsuarioSS();
+            }
+            catch (Exception)
+            {
+                loading2 = false;
+                await JS.MostrarMensaje("Información", $"No fue posible validar el Usuario en SunSystems, intente de nuevo", IJSExtensions.TipoMensajeSweetAlert.error);
+                return;
+            }
             Console.WriteLine(userInfoSS);
             if (userInfoSS.Respuesta == "vacio")
             {

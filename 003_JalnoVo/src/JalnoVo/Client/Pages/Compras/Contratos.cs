@@ -37,8 +37,8 @@ namespace JalnoVo.Client.Pages.Compras
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             builder.AddMarkupContent(0, "<h1>Contrato</h1>");
-            // po is null until CargarPO completes, so this branch is the loading view, and it
-            // stays in place when the connection check fails. Sequence numbers 0 to 10 belong to
+            // po is null until CargarPO completes, so this branch is the loading view; a failed
+            // connection check leaves an empty list instead. Sequence numbers 0 to 10 belong to
             // this branch and start again at 11 in the other one. The numbers have to stay fixed
             // and unique for the diffing to match elements correctly.
             if (po == null)
@@ -129,9 +129,9 @@ namespace JalnoVo.Client.Pages.Compras
                 builder.CloseElement();
                 builder.AddMarkupContent(56, "\r\n    <br>");
                 // The detail sections render only when a contract is selected. Everything inside
-                // indexes poSel[0], so a non-null but empty list from CargarPOId would throw while
-                // rendering.
-                if (poSel != null)
+                // indexes poSel[0], so an empty list from CargarPOId or an emptied selection shows
+                // no details.
+                if (poSel != null && poSel.Count > 0)
                 {
                     builder.OpenElement(57, "div");
                     builder.AddAttribute(58, "class", "row");
@@ -234,8 +234,8 @@ namespace JalnoVo.Client.Pages.Compras
                         builder2.OpenComponent<RadzenButton>(126);
                         builder2.AddAttribute(127, "ButtonType", ButtonType.Submit);
                         builder2.AddAttribute(128, "Text", "Aprobar");
-                        // Aprobar ignores the mouse arguments and starts the fire-and-forget
-                        // approval sequence in navegar.
+                        // Aprobar ignores the mouse arguments and awaits the approval sequence in
+                        // navegar.
                         builder2.AddAttribute(129, "Click", EventCallback.Factory.Create<MouseEventArgs>(this, args => navegar()));
                         builder2.CloseComponent();
                         builder2.CloseElement();
@@ -319,7 +319,7 @@ namespace JalnoVo.Client.Pages.Compras
         /// Runs the steps in order: check the database link, resolve the signed-in user, load that
         /// user's info, load every "CT" contract, and only then, when the route id is not "SN",
         /// open that contract. If the connection check does not return Valida == 1, nothing else is
-        /// loaded, po stays null and the page keeps showing the loading block.
+        /// loaded and po is left empty, so the loading block goes away.
         /// </summary>
         protected override async Task OnInitializedAsync()
         {
@@ -348,6 +348,7 @@ namespace JalnoVo.Client.Pages.Compras
             else
             {
                 loading = false;
+                po = new List<PO>();
                 await JS.MostrarMensaje("Información", "Verifique la conexión a la Base de Datos o revise si existen parámetros el archivo de configuración", IJSExtensions.TipoMensajeSweetAlert.info);
             }
         }
@@ -367,7 +368,7 @@ namespace JalnoVo.Client.Pages.Compras
         /// </summary>
         private async Task CargarInfoUsuario(string pUsuario)
         {
-            usuarioInfo = await Http.GetFromJsonAsync<List<UserInfo>>($"Cuentas/GetInfoUsuario?usuario=" + pUsuario);
+            usuarioInfo = await Http.GetFromJsonAsync<List<UserInfo>>($"Cuentas/GetInfoUsuario?usuario=" + Uri.EscapeDataString(pUsuario));
         }
 
         /// <summary>
@@ -465,12 +466,12 @@ namespace JalnoVo.Client.Pages.Compras
         }
 
         /// <summary>
-        /// This is async void because it is bound straight to the Aprobar click. An exception
-        /// thrown after an await here is not returned to the click callback. The order matters: the
+        /// The Aprobar click awaits this, so an exception thrown here reaches the renderer, which
+        /// shows the error. The order matters: the
         /// related quotation has to be loaded before the message text can be built from it, and the
         /// mail goes out before the confirmation is shown.
         /// </summary>
-        private async void navegar()
+        private async Task navegar()
         {
             var cadena = "";
             // Clearing poDemanda first means a failed lookup cannot leave the previous contract's
@@ -483,8 +484,7 @@ namespace JalnoVo.Client.Pages.Compras
             cadena = cadena + " " + poDemanda[0].MISC_REF_2.ToString() + " para la Cotización " + poDemanda[0].MISC_REF_1.ToString();
             await ValidarMail();
             await shown("Contratos", "Se Aprobó el Contrato: " + cadena);
-            // The click runs outside the usual lifecycle re-render for awaited work, so the page
-            // asks to be redrawn once the whole sequence has finished.
+            // The page asks to be redrawn once the whole sequence has finished.
             await InvokeAsync(() => { StateHasChanged(); });
         }
 

@@ -76,7 +76,7 @@ namespace JalnoVo.Client.Pages.Compras
         async Task CargarInfoUsuario(string pUsuario)
         {
             //Informacion que tiene el usuario
-            var resultado = await Http.GetFromJsonAsync<List<UserInfo>>("Cuentas/GetInfoUsuario?usuario=" + $"{pUsuario}");
+            var resultado = await Http.GetFromJsonAsync<List<UserInfo>>("Cuentas/GetInfoUsuario?usuario=" + Uri.EscapeDataString(pUsuario));
             usuarioInfo = resultado;
         }
         private async Task ValidarConexion()

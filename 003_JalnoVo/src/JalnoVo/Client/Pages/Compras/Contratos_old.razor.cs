@@ -48,7 +48,7 @@ namespace JalnoVo.Client.Pages.Compras
         /// <summary>
         /// The steps run in order. The connection check comes first, and the user name must be set
         /// by Usuario before CargarInfoUsuario uses it. Contracts load only when Valida equals 1;
-        /// otherwise po stays null and the loading banner remains on screen beside the message.
+        /// otherwise po is left empty, so the loading banner goes away and the message is shown.
         /// </summary>
         protected override async Task OnInitializedAsync()
         {
@@ -67,15 +67,14 @@ namespace JalnoVo.Client.Pages.Compras
             else
             {
                 loading = false;
+                po = new List<PO>();
                 await JS.MostrarMensaje("Información", "Verifique la conexión a la Base de Datos o revise si existen parámetros el archivo de configuración", IJSExtensions.TipoMensajeSweetAlert.info);
             }
 
         }
 
         private async Task CargarInfoUsuario(string pUsuario) {
-            // The user name is concatenated into the query string without encoding, so names with
-            // characters such as & or spaces change the request.
-            var request = await Http.GetFromJsonAsync<List<UserInfo>>("Cuentas/GetInfoUsuario?usuario=" + pUsuario);
+            var request = await Http.GetFromJsonAsync<List<UserInfo>>("Cuentas/GetInfoUsuario?usuario=" + Uri.EscapeDataString(pUsuario));
             usuarioInfo = request;
         }
 
@@ -181,9 +180,9 @@ namespace JalnoVo.Client.Pages.Compras
                 panel.AddAttribute(24, "AllowSorting", true);
                 panel.AddAttribute(25, "Data", po);
                 panel.AddAttribute(26, "Value", poSel);
-                // Only the selection list is stored. The lines are not reloaded here, so they
-                // change only through the "Abrir" button.
-                panel.AddAttribute(27, "ValueChanged", EventCallback.Factory.Create<IList<PO>>(this, valor => { poSel = valor; }));
+                // The selected contract's lines are loaded as well, so the header and the line
+                // grids show the same contract.
+                panel.AddAttribute(27, "ValueChanged", EventCallback.Factory.Create<IList<PO>>(this, async valor => { poSel = valor; if (valor?.Count > 0) await CargarPOGrid(valor[0].PO_TXN_REF.ToString()); }));
                 panel.AddAttribute(28, "Columns", (RenderFragment)(columnas =>
                 {
                     columnas.OpenComponent<RadzenDataGridColumn<PO>>(29);
@@ -216,10 +215,9 @@ namespace JalnoVo.Client.Pages.Compras
             builder.CloseElement();
             builder.AddMarkupContent(61, "<br>");
 
-            // The detail section depends on the grid selection. poSel[0] is read below without a
-            // count check, so an empty selection list would throw; the details always describe
-            // only the first selected contract.
-            if (poSel != null)
+            // The detail section depends on the grid selection and is left out when nothing is
+            // selected; the details always describe only the first selected contract.
+            if (poSel != null && poSel.Count > 0)
             {
                 builder.OpenElement(62, "div");
                 builder.AddAttribute(63, "class", "row");
@@ -258,9 +256,8 @@ namespace JalnoVo.Client.Pages.Compras
                 builder.CloseElement();
                 builder.AddMarkupContent(108, "<br>");
 
-                // The distribution fieldset appears only after "Abrir" has loaded lines. Selecting
-                // a row alone sets poSel but not poGrid, so the header can show one contract while
-                // the lines still belong to an earlier one.
+                // The distribution fieldset appears only after "Abrir" or a row selection has
+                // loaded lines.
                 if (poGrid != null)
                 {
                     builder.OpenElement(109, "div");

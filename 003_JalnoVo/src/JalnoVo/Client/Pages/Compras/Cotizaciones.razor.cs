@@ -145,8 +145,8 @@ namespace JalnoVo.Client.Pages.Compras
             builder.AddMarkupContent(56, "<br>");
 
             // Every panel below indexes poSel[0], so they are rendered only once a selection
-            // exists. An empty list is not guarded here.
-            if (poSel != null)
+            // exists and is not empty.
+            if (poSel != null && poSel.Count > 0)
             {
                 builder.OpenElement(57, "div");
                 builder.AddAttribute(58, "class", "row");
@@ -178,7 +178,7 @@ namespace JalnoVo.Client.Pages.Compras
                     contrato.AddAttribute(163, "Text", "Generar");
                     // Generar runs the same flow as Cambiar: an optional supplier change, then
                     // contract lookup, mail and message.
-                    contrato.AddAttribute(164, "Click", EventCallback.Factory.Create<MouseEventArgs>(this, (MouseEventArgs args) => { navegar(); }));
+                    contrato.AddAttribute(164, "Click", EventCallback.Factory.Create<MouseEventArgs>(this, (MouseEventArgs args) => navegar()));
                     contrato.CloseComponent();
                     contrato.CloseElement();
                     contrato.CloseElement();
@@ -472,7 +472,8 @@ namespace JalnoVo.Client.Pages.Compras
             // The value is boxed to object because the dropdown's Value parameter is typed as
             // object. ValueChanged writes the plain string back.
             info.AddAttribute(137, "Value", (object)proveedorCode);
-            info.AddAttribute(138, "ValueChanged", EventCallback.Factory.Create<string>(this, (string valor) => { proveedorCode = valor; }));
+            // Clearing the dropdown gives null, which goes back to the "NADA" sentinel.
+            info.AddAttribute(138, "ValueChanged", EventCallback.Factory.Create<string>(this, (string valor) => { proveedorCode = valor ?? "NADA"; }));
             info.AddAttribute(139, "ValueExpression", (Expression<Func<string>>)(() => proveedorCode));
             info.CloseComponent();
             info.CloseElement();
@@ -483,7 +484,7 @@ namespace JalnoVo.Client.Pages.Compras
             info.OpenComponent<RadzenButton>(145);
             info.AddAttribute(146, "ButtonType", ButtonType.Submit);
             info.AddAttribute(147, "Text", "Cambiar");
-            info.AddAttribute(148, "Click", EventCallback.Factory.Create<MouseEventArgs>(this, (MouseEventArgs args) => { navegar(); }));
+            info.AddAttribute(148, "Click", EventCallback.Factory.Create<MouseEventArgs>(this, (MouseEventArgs args) => navegar()));
             info.CloseComponent();
             info.CloseElement();
             info.CloseElement();
@@ -498,8 +499,8 @@ namespace JalnoVo.Client.Pages.Compras
         protected override async Task OnInitializedAsync()
         {
             await ValidarConexion();
-            // Any value other than 1 counts as a failed connection. po then stays null, so the
-            // page keeps showing the loading banner and a message is displayed.
+            // Any value other than 1 counts as a failed connection. po is then left empty, so the
+            // loading banner goes away and a message is displayed.
             if (valida.Valida == 1)
             {
                 loading = false;
@@ -523,13 +524,13 @@ namespace JalnoVo.Client.Pages.Compras
             else
             {
                 loading = false;
+                po = new List<PO>();
                 await JS.MostrarMensaje("Información", "Verifique la conexión a la Base de Datos o revise si existen parámetros el archivo de configuración", IJSExtensions.TipoMensajeSweetAlert.info);
             }
         }
         private async Task CargarInfoUsuario(string pUsuario)
         {
-            // The user name is appended to the query string without encoding.
-            var results = await Http.GetFromJsonAsync<List<UserInfo>>("Cuentas/GetInfoUsuario?usuario=" + pUsuario);
+            var results = await Http.GetFromJsonAsync<List<UserInfo>>("Cuentas/GetInfoUsuario?usuario=" + Uri.EscapeDataString(pUsuario));
             usuarioInfo = results;
         }
         private async Task ValidarConexion()
@@ -593,7 +594,7 @@ namespace JalnoVo.Client.Pages.Compras
         private async Task CambioProveedor(string pIdPro, string pIdPO)
         {
             loading = true;
-            var results = await Http.GetFromJsonAsync<IList<PO>>("Proveedor/CambioProveedor?proveedor=" + pIdPro + "&idPO=" + pIdPO);
+            var results = await (await Http.PutAsync("Proveedor/CambioProveedor?proveedor=" + pIdPro + "&idPO=" + pIdPO, null)).EnsureSuccessStatusCode().Content.ReadFromJsonAsync<IList<PO>>();
             poCambio = results;
             loading = false;
         }
@@ -620,11 +621,11 @@ namespace JalnoVo.Client.Pages.Compras
             loading = false;
         }
         /// <summary>
-        /// Both the Generar and Cambiar buttons call this. The click callback does not wait for it,
-        /// so the repaint at the end is what shows the contract numbers once every await has
-        /// finished.
+        /// Both the Generar and Cambiar buttons call this. The click callback awaits it, so an error
+        /// reaches the renderer; the repaint at the end shows the contract numbers once every await
+        /// has finished.
         /// </summary>
-        private async void navegar()
+        private async Task navegar()
         {
             // This is set before any await so that the Contrato column of the Referencias grid
             // shows MISC_REF_2 from now on. Until then that column shows a blank.
@@ -655,7 +656,7 @@ namespace JalnoVo.Client.Pages.Compras
             // returned them.
             foreach (PO o in poDemanda)
             {
-                cadena = cadena + " " + o.MISC_REF_2.ToString() + " para la Cotización " + o.MISC_REF_1.ToString();
+                cadena = cadena + " " + o.MISC_REF_2 + " para la Cotización " + o.MISC_REF_1;
             }
             // The notification is sent only after the contract references have been read back, and
             // before the message is shown to the user.

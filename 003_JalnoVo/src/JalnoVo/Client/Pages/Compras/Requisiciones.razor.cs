@@ -120,7 +120,7 @@ namespace JalnoVo.Client.Pages.Compras
         }
         async Task CargarInfoUsuario(string pUsuario)
         {
-            var answer = await Http.GetFromJsonAsync<List<UserInfo>>("Cuentas/GetInfoUsuario?usuario=" + pUsuario);
+            var answer = await Http.GetFromJsonAsync<List<UserInfo>>("Cuentas/GetInfoUsuario?usuario=" + Uri.EscapeDataString(pUsuario));
             usuarioInfo = answer;
         }
 

@@ -126,7 +126,7 @@ namespace JalnoVo.Client.Pages.Migracion
                 builder.AddAttribute(31, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, mostrarTab));
                 builder.AddAttribute(32, "Class", "w-100");
                 builder.AddAttribute(33, "Value", (object)baseOrigen);
-                builder.AddAttribute(34, "ValueChanged", EventCallback.Factory.Create<string>(this, value => { baseOrigen = value; }));
+                builder.AddAttribute(34, "ValueChanged", EventCallback.Factory.Create<string>(this, value => { baseOrigen = value ?? "NADA"; }));
                 builder.AddAttribute(35, "ValueExpression", (Expression<Func<string>>)(() => baseOrigen));
                 builder.CloseComponent();
                 builder.CloseElement();
@@ -147,7 +147,7 @@ namespace JalnoVo.Client.Pages.Migracion
                     builder.AddAttribute(45, "Change", EventCallback.Factory.Create<object>(this, args => CargarTablasBaseDatos()));
                     builder.AddAttribute(46, "AllowClear", true);
                     builder.AddAttribute(47, "Value", (object)unidadCodeOrigen);
-                    builder.AddAttribute(48, "ValueChanged", EventCallback.Factory.Create<string>(this, value => { unidadCodeOrigen = value; }));
+                    builder.AddAttribute(48, "ValueChanged", EventCallback.Factory.Create<string>(this, value => { unidadCodeOrigen = value ?? "NADA"; }));
                     builder.AddAttribute(49, "ValueExpression", (Expression<Func<string>>)(() => unidadCodeOrigen));
                     builder.CloseComponent();
                     builder.CloseElement();
@@ -411,7 +411,7 @@ namespace JalnoVo.Client.Pages.Migracion
         private async Task CargarInfoUsuario(string pUsuario)
         {
             loading = true;
-            var result = await Http.GetFromJsonAsync<List<UserInfo>>("Cuentas/GetInfoUsuario?usuario=" + pUsuario);
+            var result = await Http.GetFromJsonAsync<List<UserInfo>>("Cuentas/GetInfoUsuario?usuario=" + Uri.EscapeDataString(pUsuario));
             usuarioInfo = result;
             loading = false;
         }
@@ -493,8 +493,9 @@ namespace JalnoVo.Client.Pages.Migracion
 
         private async Task CargarTablasBaseDatos()
         {
-            // "NADA" is the placeholder value meaning nothing has been chosen, and both database
-            // and unit are required before tables are requested.
+            // "NADA" is the placeholder value meaning nothing has been chosen (clearing a source
+            // dropdown sets it back), and both database and unit are required before tables are
+            // requested.
             if (baseOrigen == "NADA" || unidadCodeOrigen == "NADA")
             {
                 habilitarTab = true;
@@ -555,9 +556,9 @@ namespace JalnoVo.Client.Pages.Migracion
         private async Task Historial(string pValida,string pBddestino,string pSchemadestino,string pTabladestino,int pCantidadorigen,int pCantidaddestino,int pCantidadmigrada,string pTiempo,string pMensaje)
         {
             // Parameters are combined partly by concatenation and partly with string.Format; the
-            // elapsed time string and message are sent in their raw form.
+            // elapsed time string is sent in its raw form and the message escaped.
             var result = await Http.GetFromJsonAsync<List<MigrarResultado>>("Migracion/AgregarHistorial?valida=" + pValida + "&bddestino=" + pBddestino + "&schemadestino=" + pSchemadestino + 
-                string.Format("&tabladestino={0}&cantidadorigen={1}&cantidaddestino={2}&cantidadmigrada={3}&tiempo={4}&mensaje={5}", pTabladestino, pCantidadorigen,pCantidaddestino,pCantidadmigrada,pTiempo,pMensaje));
+                string.Format("&tabladestino={0}&cantidadorigen={1}&cantidaddestino={2}&cantidadmigrada={3}&tiempo={4}&mensaje={5}", pTabladestino, pCantidadorigen,pCantidaddestino,pCantidadmigrada,pTiempo,Uri.EscapeDataString(pMensaje ?? "")));
             historial = result;
         }
         private async Task GetLogElrinix(string pUnidad, string pPlanos)
@@ -628,10 +629,10 @@ namespace JalnoVo.Client.Pages.Migracion
                 {
                     resultado.Clear();
                     mensaje = "Migrando Maestros... Espere";
-                    // ToString on the selection gives the sequence's type name, not the table
-                    // names, and tabla is not passed on to Migracion.
-                    var tabla = multipleTablas.ToString();
-                    await Migracion(baseOrigen, "dbo", baseDestino, "dbo", unidadCodeOrigen, unidadCodeDestino, "ACNT", "ACNT");
+                    // Each selected table, with the same trimming rule as for masters: the prefix up
+                    // to the first underscore is dropped, and the name is used as source and target.
+                    var tabla = multipleTablas.ElementAt(i).Substring(multipleTablas.ElementAt(i).IndexOf("_") + 1);
+                    await Migracion(baseOrigen, "dbo", baseDestino, "dbo", unidadCodeOrigen, unidadCodeDestino, tabla, tabla);
                     totalResultados.AddRange(resultado);
                     // Same integer step as for masters: with 3 selected tables each step adds 33,
                     // and the final line below brings it to 100.

@@ -173,23 +173,23 @@ namespace JalnoVo.Client.Pages.Niif
                 builder.AddAttribute(70, "class", "col");
                 builder.OpenElement(71, "h4");
                 builder.AddAttribute(72, "class", "mb-0");
-                // Index 0 is read directly. This requires CargarPeriodoActivo to have returned at
-                // least one row before loading turns false.
-                builder.AddContent(73, periodoActivo[0].CURRENT_PERD);
+                // Index 0 is read only when CargarPeriodoActivo returned a row; otherwise the
+                // values stay empty, as when the connection check fails.
+                builder.AddContent(73, periodoActivo.Count > 0 ? (object)periodoActivo[0].CURRENT_PERD : null);
                 builder.CloseElement();
                 builder.CloseElement();
                 builder.OpenElement(74, "div");
                 builder.AddAttribute(75, "class", "col");
                 builder.OpenElement(76, "h4");
                 builder.AddAttribute(77, "class", "mb-0");
-                builder.AddContent(78, periodoActivo[0].OPEN_PERD_FROM);
+                builder.AddContent(78, periodoActivo.Count > 0 ? (object)periodoActivo[0].OPEN_PERD_FROM : null);
                 builder.CloseElement();
                 builder.CloseElement();
                 builder.OpenElement(79, "div");
                 builder.AddAttribute(80, "class", "col");
                 builder.OpenElement(81, "h4");
                 builder.AddAttribute(82, "class", "mb-0");
-                builder.AddContent(83, periodoActivo[0].OPEN_PERD_TO);
+                builder.AddContent(83, periodoActivo.Count > 0 ? (object)periodoActivo[0].OPEN_PERD_TO : null);
                 builder.CloseElement();
                 builder.CloseElement();
                 builder.CloseElement();
@@ -301,8 +301,7 @@ namespace JalnoVo.Client.Pages.Niif
         private async Task CargarInfoUsuario(string pUsuario)
         {
             loading = true;
-            // The user name is appended to the query string without escaping.
-            List<UserInfo> result = await Http.GetFromJsonAsync<List<UserInfo>>("Cuentas/GetInfoUsuario?usuario=" + pUsuario);
+            List<UserInfo> result = await Http.GetFromJsonAsync<List<UserInfo>>("Cuentas/GetInfoUsuario?usuario=" + Uri.EscapeDataString(pUsuario));
             usuarioInfo = result;
             loading = false;
         }
@@ -389,9 +388,8 @@ namespace JalnoVo.Client.Pages.Niif
                 await Usuario();
                 await CargarInfoUsuario(user);
                 await CargarPeriodoActivo();
-                // The active period is loaded before the units. BuildRenderTree reads
-                // periodoActivo[0] as soon as loading is false, so an empty result there throws
-                // while rendering.
+                // The active period is loaded before the units. BuildRenderTree shows
+                // periodoActivo[0] once loading is false, or nothing when the result is empty.
                 await CargarUnidadInicial();
             }
             else

@@ -372,7 +372,7 @@ namespace JalnoVo.Client.Pages.Niif
         async Task CargarInfoUsuario(string pUsuario)
         {
             loading = true;
-            usuarioInfo = await Http.GetFromJsonAsync<List<UserInfo>>("Cuentas/GetInfoUsuario?usuario=" + pUsuario);
+            usuarioInfo = await Http.GetFromJsonAsync<List<UserInfo>>("Cuentas/GetInfoUsuario?usuario=" + Uri.EscapeDataString(pUsuario));
 
             loading = false;
         }

@@ -28,7 +28,7 @@ namespace JalnoVo.Client.Pages.Welvilix
 {
     [Authorize()]
     [Microsoft.AspNetCore.Components.RouteAttribute("/welvilix")]
-    public class Welvilix : ComponentBase
+    public class Welvilix : ComponentBase, IDisposable
     {
         [CascadingParameter]
         private Task<AuthenticationState> authenticationState { get; set; }
@@ -121,7 +121,8 @@ namespace JalnoVo.Client.Pages.Welvilix
 
 
                 // The dialog handlers are attached only when the connection is valid, so Close
-                // never reloads files on a page that failed the check.
+                // never reloads files on a page that failed the check. Dispose removes them when
+                // the page is left.
                 dialogService.OnOpen += Open;
                 dialogService.OnClose += Close;
 
@@ -158,9 +159,15 @@ namespace JalnoVo.Client.Pages.Welvilix
             }
         }
 
+        public void Dispose()
+        {
+            dialogService.OnOpen -= Open;
+            dialogService.OnClose -= Close;
+        }
+
         private async Task CargarInfoUsuario(string pUsuario)
         {
-            var info = await Http.GetFromJsonAsync<List<UserInfo>>("Cuentas/GetInfoUsuario?usuario=" + pUsuario);
+            var info = await Http.GetFromJsonAsync<List<UserInfo>>("Cuentas/GetInfoUsuario?usuario=" + Uri.EscapeDataString(pUsuario));
 
             usuarioInfo = info;
         }
@@ -398,9 +405,13 @@ namespace JalnoVo.Client.Pages.Welvilix
                     nuevoEstado = "-1";
                 }
 
-                // The response is kept in x but not inspected. The success message below is shown
-                // whatever the server answered, as long as the call did not throw.
+                // The success message below is shown only when the server accepted the update.
                 x = await ActualizarEstadoProveedor(nuevoEstado);
+                if (!((HttpResponseMessage)x).IsSuccessStatusCode)
+                {
+                    await shownOkFail("No se actualizó el " + origen + " del Proveedor", "fail");
+                    return;
+                }
 
                 // The supplier list is reloaded first because ValorProveedorCambiado builds
                 // proveedorSeleccionado from proveedores. Running it against the old list would
