@@ -5,8 +5,13 @@ using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Json;
 using System.Threading.Tasks;
+using Bunit;
+using JalnoVo.Client.Pages.ActivosFijos;
 using JalnoVo.Shared;
+using Microsoft.Extensions.DependencyInjection;
 using MimeKit;
+using Radzen;
+using Radzen.Blazor;
 using Xunit;
 
 namespace JalnoVo.Tests
@@ -83,6 +88,68 @@ namespace JalnoVo.Tests
             // Los datos van como texto en el HTML del correo.
             Assert.Equal("1", (await s.Get<MailResult>("Mail/EnvioMail?mailDestino=jhuaman@minozo.local&empleado=" + Uri.EscapeDataString("Ventas & Compras <Lima>") + "&activo=AF0003&novedad=En uso")).Valida);
             Assert.Contains(Directory.GetFiles(s.StandIns.CarpetaCorreo, "*.eml").Select(f => MimeMessage.Load(f)), c => c.HtmlBody.Contains("Buen día Ventas &amp; Compras &lt;Lima&gt;<br/>"));
+        }
+
+        [Fact]
+        public async Task PaginaExportaSinUnidadYNoMuestraLaUnidadAnterior()
+        {
+            using var ctx = new Pagina(s);
+            var pagina = ctx.Render<ActivosFijos>();
+            pagina.WaitForAssertion(() => Assert.Contains(pagina.FindComponents<RadzenDropDown<string>>(), d => d.Instance.Data != null), TimeSpan.FromSeconds(20));
+            // Antes de elegir unidad el Excel sale con solo los títulos.
+            await Pagina.Clic(pagina, "Excel con todos los AF");
+            Assert.Contains(ctx.JSInterop.Invocations, i => i.Identifier == "utilidades.guardarComo");
+
+            var unidad = pagina.FindComponents<RadzenDropDown<string>>()[0];
+            var suma = string.Format(new System.Globalization.CultureInfo("en-US"), "{0:C}", (await s.Get<List<ActivoFijo>>("ActivosFijos/GetTodoActivoFijo?unidad=PE1")).Sum(a => a.BASE_GROSS));
+            await Pagina.Elegir(pagina, unidad, "PE1");
+            pagina.WaitForAssertion(() => Assert.Contains(suma, pagina.Markup));
+            await Pagina.Elegir(pagina, unidad, "CO1");
+            Assert.Contains("No hay Activos Fijos disponibles para la unidad de negocio", ctx.Mensajes);
+            Assert.DoesNotContain(suma, pagina.Markup);
+            Assert.DoesNotContain("Muebles y enseres", pagina.Markup);
+        }
+
+        [Fact]
+        public async Task DialogoDeNovedades()
+        {
+            using var ctx = new Pagina(s);
+            var dialogos = ctx.Services.GetRequiredService<DialogService>();
+            var dialogo = ctx.Render<ModalActivoFijo>(p => p.Add(m => m.activoFijoCode, "AF0004").Add(m => m.unidadCode, "PE1"));
+            dialogo.WaitForAssertion(() => Assert.Contains("40123456 - Rosa Quispe Mamani", dialogo.Markup), TimeSpan.FromSeconds(20));
+            IRenderedComponent<RadzenTextBox> Observacion() => dialogo.FindComponents<RadzenTextBox>().Last(t => t.Instance.ValueChanged.HasDelegate);
+            for (int i = 0; i < 3; i++)
+            {
+                await Pagina.Clic(dialogo, "Agregar Novedad");
+                await Pagina.Clic(dialogo, "close");
+            }
+            // Una novedad con una observación como la escribe el usuario.
+            await Pagina.Clic(dialogo, "Agregar Novedad");
+            var desplegables = dialogo.FindComponents<RadzenDropDown<string>>();
+            await Pagina.Elegir(dialogo, desplegables[0], "REP");
+            await Pagina.Elegir(dialogo, desplegables[1], "40123456");
+            await dialogo.InvokeAsync(() => Observacion().Instance.ValueChanged.InvokeAsync("Pantalla & teclado #2 + mouse"));
+            await Pagina.Clic(dialogo, "check");
+            dialogo.WaitForAssertion(() => Assert.Contains(ctx.Mensajes, m => m.StartsWith("Se actualizó la Información del Activo Fijo")), TimeSpan.FromSeconds(20));
+            Assert.Contains(await s.Get<List<NotaActivoFijo>>("ActivosFijos/GetNotasActivoFijo?codigo=AF0004&unidad=PE1"), n => n.DESCR_2 == "Pantalla & teclado #2 + mouse");
+            // La siguiente novedad empieza vacía.
+            await Pagina.Clic(dialogo, "Agregar Novedad");
+            Assert.Null(Observacion().Instance.Value);
+            await Pagina.Clic(dialogo, "close");
+
+            // Al cerrarse otro diálogo (el del empleado) recarga el activo una sola vez, y ya cerrado, ninguna.
+            int Recargas() { lock (ctx.Pedidos) return ctx.Pedidos.Count(p => p.Contains("GetDatosActivoFijo")); }
+            async Task<int> CerrarOtroDialogo()
+            {
+                var antes = Recargas();
+                _ = dialogos.OpenAsync<ModalEmpleado>("Información Empleados");
+                dialogos.Close();
+                await Task.Delay(1500);
+                return Recargas() - antes;
+            }
+            Assert.Equal(1, await CerrarOtroDialogo());
+            await ctx.DisposeComponentsAsync();
+            Assert.Equal(0, await CerrarOtroDialogo());
         }
 
         [Fact]

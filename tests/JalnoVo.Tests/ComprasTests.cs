@@ -4,8 +4,11 @@ using System.IO;
 using System.Linq;
 using System.Net.Http.Json;
 using System.Threading.Tasks;
+using Bunit;
+using JalnoVo.Client.Pages.Compras;
 using JalnoVo.Shared;
 using MimeKit;
+using Radzen.Blazor;
 using Xunit;
 
 namespace JalnoVo.Tests
@@ -90,6 +93,35 @@ namespace JalnoVo.Tests
             var cuerpo = await Correo("Mail/EnvioMail?mailDestino=aprobador@example.com&empleado=JUAN PEREZ&activo=CT-000301&novedad=APROBA", "CT-000301");
             Assert.Contains("Buen día JUAN PEREZ", cuerpo);
             Assert.Contains("Se Aprobó el contrato CT-000301", cuerpo);
+        }
+
+        [Fact]
+        public async Task PaginasSinContratoSeleccionadoYConProveedorBorrado()
+        {
+            using var ctx = new Pagina(s);
+            // Un contrato que no existe: la página queda sin detalle.
+            var contrato = ctx.Render<Contratos>(p => p.Add(c => c.id, "CT-999999"));
+            contrato.WaitForAssertion(() => Assert.Contains("GET /Proveedor/GetLineaPOId?idPO=CT-999999", ctx.Pedidos), TimeSpan.FromSeconds(20));
+            contrato.WaitForAssertion(() => Assert.DoesNotContain("Información Contrato", contrato.Markup));
+
+            // Elegir otro contrato carga sus líneas; quitar la selección quita el detalle.
+            var viejo = ctx.Render<Contratos_old>();
+            viejo.WaitForAssertion(() => Assert.Contains("CO-000202", viejo.Markup), TimeSpan.FromSeconds(20));
+            var grilla = viejo.FindComponents<RadzenDataGrid<PO>>()[0];
+            await viejo.InvokeAsync(() => grilla.Instance.ValueChanged.InvokeAsync(grilla.Instance.Data.Where(p => p.PO_TXN_REF == "CO-000202").ToList()));
+            viejo.WaitForAssertion(() => Assert.Contains("Centro de Distribución", viejo.Markup));
+            await viejo.InvokeAsync(() => grilla.Instance.ValueChanged.InvokeAsync(new List<PO>()));
+            Assert.DoesNotContain("Información Contratos", viejo.Markup);
+
+            // Borrar el proveedor elegido y después cambiarlo (al que ya tiene, para no mover los datos).
+            var cotizacion = ctx.Render<Cotizaciones>(p => p.Add(c => c.id, "CO-000202"));
+            IRenderedComponent<RadzenDropDown<string>> proveedor = null;
+            cotizacion.WaitForAssertion(() => proveedor = cotizacion.FindComponents<RadzenDropDown<string>>().Single(d => d.Instance.Placeholder == "Seleccione Proveedor"), TimeSpan.FromSeconds(20));
+            await Pagina.Elegir(cotizacion, proveedor, null);
+            await Pagina.Elegir(cotizacion, proveedor, "900456789");
+            await Pagina.Clic(cotizacion, "Cambiar");
+            Assert.Contains("PUT /Proveedor/CambioProveedor?proveedor=900456789&idPO=CO-000202", ctx.Pedidos);
+            Assert.Contains(ctx.Mensajes, m => m.StartsWith("Se generó el Contrato:") && m.EndsWith("para la Cotización CO-000202"));
         }
 
         [Fact]

@@ -1,13 +1,18 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Http.Json;
 using System.Security.Claims;
 using System.Threading;
 using System.Threading.Tasks;
+using Bunit;
 using JalnoVo.Client.Auth;
+using JalnoVo.Client.Pages.Auth;
 using JalnoVo.Shared;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.JSInterop;
+using Radzen.Blazor;
 using Xunit;
 
 namespace JalnoVo.Tests
@@ -38,6 +43,22 @@ namespace JalnoVo.Tests
             Assert.Equal(1, ss.Status);
             Assert.Equal("Administrador JalnoVo", ss.NombreUsuario);
             Assert.Equal("admin@jalnovo.local", ss.Email);
+
+            // La página valida la contraseña al salir del campo; una errada después de una buena no deja guardar.
+            using (var ctx = new Pagina(s))
+            {
+                var registro = ctx.Render<Registro>();
+                registro.WaitForAssertion(() => registro.Find("input[name=Password]"), TimeSpan.FromSeconds(20));
+                await registro.InvokeAsync(() => registro.FindComponents<RadzenTextBox>()[0].Instance.ValueChanged.InvokeAsync("ADMIN"));
+                bool PuedeGuardar() => !registro.FindComponents<RadzenButton>().Single(b => b.Instance.Text == "Guardar").Instance.Disabled;
+                foreach (var (clave, puede) in new[] { ("Admin.2026", true), ("errada", false) })
+                {
+                    await registro.InvokeAsync(() => registro.FindComponent<RadzenPassword>().Instance.ValueChanged.InvokeAsync(clave));
+                    await registro.Find("input[name=Password]").BlurAsync(new Microsoft.AspNetCore.Components.Web.FocusEventArgs());
+                    registro.WaitForAssertion(() => Assert.Equal(puede, PuedeGuardar()));
+                }
+                Assert.DoesNotContain(ctx.Pedidos, p => p.Contains("Admin.2026"));
+            }
             await Registrar("ADMIN", "Admin.2026", "FA1, CO1");
             var otraVez = await UsuarioSS("ADMIN", "Admin.2026", "crear");
             Assert.Equal("existe", otraVez.Respuesta);
@@ -78,6 +99,18 @@ namespace JalnoVo.Tests
             await proveedor.Logout();
             Assert.False((await proveedor.GetAuthenticationStateAsync()).User.Identity.IsAuthenticated);
             Assert.Equal("400", (await Ingresar("MPEREZ", "mala")).Token);
+
+            // Desde la página de ingreso: usuario y contraseña van en el cuerpo y queda el token.
+            using var ctx = new Pagina(s);
+            ctx.Services.AddSingleton<ILoginService>(new ProveedorAutenticacionJWT(ctx.JSInterop.JSRuntime));
+            var ingreso = ctx.Render<Login>();
+            ingreso.WaitForAssertion(() => ingreso.FindComponent<RadzenPassword>(), TimeSpan.FromSeconds(20));
+            await ingreso.InvokeAsync(() => ingreso.FindComponent<RadzenTextBox>().Instance.ValueChanged.InvokeAsync("MPEREZ"));
+            await ingreso.InvokeAsync(() => ingreso.FindComponent<RadzenPassword>().Instance.ValueChanged.InvokeAsync("Compras.1"));
+            await ingreso.Find("form").SubmitAsync();
+            var guardado = ctx.JSInterop.Invocations.Single(i => i.Identifier == "localStorage.setItem");
+            Assert.Equal("MPEREZ", proveedor.ConstruirAuthenticationState((string)guardado.Arguments[1]).User.Identity.Name);
+            Assert.DoesNotContain(ctx.Pedidos, p => p.Contains("Compras.1"));
         }
 
         [Fact]

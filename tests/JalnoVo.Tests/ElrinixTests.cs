@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Bunit;
 using JalnoVo.Shared;
 using Xunit;
 
@@ -140,6 +141,10 @@ namespace JalnoVo.Tests
             var nit = parametros.Single(p => p.IdPlano == "1" && p.TipoCampoDetails == "DETALLE" && p.NombreCampoDetails == "NIT beneficiario");
             Assert.Equal(new[] { "MOVIMIENTO", "IdNitCC", "2", "16", "15", "D", "0" },
                 new[] { nit.TablaValorCampoDetails, nit.ValorCampoDetails, nit.PosIniCampoDetails, nit.PosFinalCampoDetails, nit.LongCampoDetails, nit.JustifCampoDetails, nit.RellenoCampoDetails });
+
+            using var ctx = new Pagina(s);
+            var pagina = ctx.Render<JalnoVo.Client.Pages.Elrinix.Parametros>();
+            pagina.WaitForAssertion(() => Assert.Contains("NIT beneficiario", pagina.Markup), System.TimeSpan.FromSeconds(20));
         }
 
         private async Task<List<Parametros>> Campos(string plano, string tipo) =>

@@ -6,8 +6,12 @@ using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Text;
 using System.Threading.Tasks;
+using Bunit;
 using JalnoVo.Shared;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
+using Radzen;
+using Radzen.Blazor;
 using Xunit;
 
 namespace JalnoVo.Tests
@@ -109,6 +113,20 @@ namespace JalnoVo.Tests
             Assert.Equal("ok", await CambiarEstado(antes.IdNitCc, "-1"));
             var despues = await Proveedor("0190045678001");
             Assert.Equal(("Activo", "Habilitado", DateTime.Now.AddYears(1).ToString("yyyy-MM-dd")), (despues.EstadoProveedor, despues.EstadoProveedor2, despues.VencimientoProveedor));
+        }
+
+        [Fact]
+        public async Task LaPaginaDejaDeRecargarArchivosAlSalir()
+        {
+            using var ctx = new Pagina(s);
+            var dialogos = ctx.Services.GetRequiredService<DialogService>();
+            var pagina = ctx.Render<JalnoVo.Client.Pages.Welvilix.Welvilix>();
+            pagina.WaitForAssertion(() => Assert.NotEmpty(pagina.FindComponents<RadzenDropDown<string>>()[0].Instance.Data), TimeSpan.FromSeconds(20));
+            await ctx.DisposeComponentsAsync();
+            _ = dialogos.OpenAsync<JalnoVo.Client.Pages.Welvilix.ModalArchivo>("Archivos");
+            dialogos.Close();
+            await Task.Delay(1000);
+            Assert.DoesNotContain(ctx.Pedidos, p => p.Contains("GetArchivosProveedor"));
         }
 
         [Fact]
