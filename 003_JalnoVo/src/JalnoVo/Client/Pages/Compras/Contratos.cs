@@ -467,9 +467,8 @@ namespace JalnoVo.Client.Pages.Compras
 
         /// <summary>
         /// The Aprobar click awaits this, so an exception thrown here reaches the renderer, which
-        /// shows the error. The order matters: the
-        /// related quotation has to be loaded before the message text can be built from it, and the
-        /// mail goes out before the confirmation is shown.
+        /// shows the error. The order matters: the related quotation has to be loaded before the
+        /// message text can be built from it, and the mail goes out before the confirmation is shown.
         /// </summary>
         private async Task navegar()
         {
