@@ -95,7 +95,7 @@ namespace JalnoVo.Tests
         {
             using var ctx = new Pagina(s);
             var pagina = ctx.Render<ActivosFijos>();
-            pagina.WaitForAssertion(() => Assert.Contains(pagina.FindComponents<RadzenDropDown<string>>(), d => d.Instance.Data != null), TimeSpan.FromSeconds(20));
+            pagina.WaitForAssertion(() => Assert.Contains(pagina.FindComponents<RadzenDropDown<string>>(), d => d.Instance.Data != null));
             // Antes de elegir unidad el Excel sale con solo los títulos.
             await Pagina.Clic(pagina, "Excel con todos los AF");
             Assert.Contains(ctx.JSInterop.Invocations, i => i.Identifier == "utilidades.guardarComo");
@@ -116,7 +116,7 @@ namespace JalnoVo.Tests
             using var ctx = new Pagina(s);
             var dialogos = ctx.Services.GetRequiredService<DialogService>();
             var dialogo = ctx.Render<ModalActivoFijo>(p => p.Add(m => m.activoFijoCode, "AF0004").Add(m => m.unidadCode, "PE1"));
-            dialogo.WaitForAssertion(() => Assert.Contains("40123456 - Rosa Quispe Mamani", dialogo.Markup), TimeSpan.FromSeconds(20));
+            dialogo.WaitForAssertion(() => Assert.Contains("40123456 - Rosa Quispe Mamani", dialogo.Markup));
             IRenderedComponent<RadzenTextBox> Observacion() => dialogo.FindComponents<RadzenTextBox>().Last(t => t.Instance.ValueChanged.HasDelegate);
             for (int i = 0; i < 3; i++)
             {
@@ -130,7 +130,7 @@ namespace JalnoVo.Tests
             await Pagina.Elegir(dialogo, desplegables[1], "40123456");
             await dialogo.InvokeAsync(() => Observacion().Instance.ValueChanged.InvokeAsync("Pantalla & teclado #2 + mouse"));
             await Pagina.Clic(dialogo, "check");
-            dialogo.WaitForAssertion(() => Assert.Contains(ctx.Mensajes, m => m.StartsWith("Se actualizó la Información del Activo Fijo")), TimeSpan.FromSeconds(20));
+            dialogo.WaitForAssertion(() => Assert.Contains(ctx.Mensajes, m => m.StartsWith("Se actualizó la Información del Activo Fijo")));
             Assert.Contains(await s.Get<List<NotaActivoFijo>>("ActivosFijos/GetNotasActivoFijo?codigo=AF0004&unidad=PE1"), n => n.DESCR_2 == "Pantalla & teclado #2 + mouse");
             // La siguiente novedad empieza vacía.
             await Pagina.Clic(dialogo, "Agregar Novedad");

@@ -101,12 +101,12 @@ namespace JalnoVo.Tests
             using var ctx = new Pagina(s);
             // Un contrato que no existe: la página queda sin detalle.
             var contrato = ctx.Render<Contratos>(p => p.Add(c => c.id, "CT-999999"));
-            contrato.WaitForAssertion(() => Assert.Contains("GET /Proveedor/GetLineaPOId?idPO=CT-999999", ctx.Pedidos), TimeSpan.FromSeconds(20));
+            contrato.WaitForAssertion(() => Assert.Contains("GET /Proveedor/GetLineaPOId?idPO=CT-999999", ctx.Pedidos));
             contrato.WaitForAssertion(() => Assert.DoesNotContain("Información Contrato", contrato.Markup));
 
             // Elegir otro contrato carga sus líneas; quitar la selección quita el detalle.
             var viejo = ctx.Render<Contratos_old>();
-            viejo.WaitForAssertion(() => Assert.Contains("CO-000202", viejo.Markup), TimeSpan.FromSeconds(20));
+            viejo.WaitForAssertion(() => Assert.Contains("CO-000202", viejo.Markup));
             var grilla = viejo.FindComponents<RadzenDataGrid<PO>>()[0];
             await viejo.InvokeAsync(() => grilla.Instance.ValueChanged.InvokeAsync(grilla.Instance.Data.Where(p => p.PO_TXN_REF == "CO-000202").ToList()));
             viejo.WaitForAssertion(() => Assert.Contains("Centro de Distribución", viejo.Markup));
@@ -116,7 +116,7 @@ namespace JalnoVo.Tests
             // Borrar el proveedor elegido y después cambiarlo (al que ya tiene, para no mover los datos).
             var cotizacion = ctx.Render<Cotizaciones>(p => p.Add(c => c.id, "CO-000202"));
             IRenderedComponent<RadzenDropDown<string>> proveedor = null;
-            cotizacion.WaitForAssertion(() => proveedor = cotizacion.FindComponents<RadzenDropDown<string>>().Single(d => d.Instance.Placeholder == "Seleccione Proveedor"), TimeSpan.FromSeconds(20));
+            cotizacion.WaitForAssertion(() => proveedor = cotizacion.FindComponents<RadzenDropDown<string>>().Single(d => d.Instance.Placeholder == "Seleccione Proveedor"));
             await Pagina.Elegir(cotizacion, proveedor, null);
             await Pagina.Elegir(cotizacion, proveedor, "900456789");
             await Pagina.Clic(cotizacion, "Cambiar");

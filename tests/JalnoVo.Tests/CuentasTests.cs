@@ -48,7 +48,7 @@ namespace JalnoVo.Tests
             using (var ctx = new Pagina(s))
             {
                 var registro = ctx.Render<Registro>();
-                registro.WaitForAssertion(() => registro.Find("input[name=Password]"), TimeSpan.FromSeconds(20));
+                registro.WaitForAssertion(() => registro.Find("input[name=Password]"));
                 await registro.InvokeAsync(() => registro.FindComponents<RadzenTextBox>()[0].Instance.ValueChanged.InvokeAsync("ADMIN"));
                 bool PuedeGuardar() => !registro.FindComponents<RadzenButton>().Single(b => b.Instance.Text == "Guardar").Instance.Disabled;
                 foreach (var (clave, puede) in new[] { ("Admin.2026", true), ("errada", false) })
@@ -104,7 +104,7 @@ namespace JalnoVo.Tests
             using var ctx = new Pagina(s);
             ctx.Services.AddSingleton<ILoginService>(new ProveedorAutenticacionJWT(ctx.JSInterop.JSRuntime));
             var ingreso = ctx.Render<Login>();
-            ingreso.WaitForAssertion(() => ingreso.FindComponent<RadzenPassword>(), TimeSpan.FromSeconds(20));
+            ingreso.WaitForAssertion(() => ingreso.FindComponent<RadzenPassword>());
             await ingreso.InvokeAsync(() => ingreso.FindComponent<RadzenTextBox>().Instance.ValueChanged.InvokeAsync("MPEREZ"));
             await ingreso.InvokeAsync(() => ingreso.FindComponent<RadzenPassword>().Instance.ValueChanged.InvokeAsync("Compras.1"));
             await ingreso.Find("form").SubmitAsync();

@@ -144,7 +144,7 @@ namespace JalnoVo.Tests
 
             using var ctx = new Pagina(s);
             var pagina = ctx.Render<JalnoVo.Client.Pages.Elrinix.Parametros>();
-            pagina.WaitForAssertion(() => Assert.Contains("NIT beneficiario", pagina.Markup), System.TimeSpan.FromSeconds(20));
+            pagina.WaitForAssertion(() => Assert.Contains("NIT beneficiario", pagina.Markup));
         }
 
         private async Task<List<Parametros>> Campos(string plano, string tipo) =>

@@ -46,7 +46,7 @@ namespace JalnoVo.Tests
         {
             using var ctx = new Pagina(s);
             var pagina = ctx.Render<JalnoVo.Client.Pages.Migracion.Migrar>();
-            pagina.WaitForAssertion(() => Assert.Contains(ctx.Pedidos, p => p.StartsWith("GET /Unidad/GetUnidadesNegocio")), TimeSpan.FromSeconds(20));
+            pagina.WaitForAssertion(() => Assert.Contains(ctx.Pedidos, p => p.StartsWith("GET /Unidad/GetUnidadesNegocio")));
             pagina.WaitForAssertion(() => Assert.DoesNotContain("Validando", pagina.Markup));
             await Pagina.Elegir(pagina, pagina.FindComponents<Radzen.Blazor.RadzenDropDown<string>>()[0], "SunSystemsData");
             // Cargar las tablas vuelve a dibujar los desplegables: se buscan otra vez.

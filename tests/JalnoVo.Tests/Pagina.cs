@@ -25,6 +25,8 @@ namespace JalnoVo.Tests
 
         public Pagina(ServidorFixture s)
         {
+            // Las páginas esperan al servidor de la prueba: sin el segundo por defecto de bUnit.
+            DefaultWaitTimeout = TimeSpan.FromSeconds(20);
             JSInterop.Mode = JSRuntimeMode.Loose;
             JSInterop.Setup<bool>("utilidades.confirmar", _ => true).SetResult(true);
             Services.AddSingleton(new HttpClient(new Anotador(Pedidos, s.Fabrica.Server.CreateHandler())) { BaseAddress = s.Http.BaseAddress });

@@ -121,7 +121,7 @@ namespace JalnoVo.Tests
             using var ctx = new Pagina(s);
             var dialogos = ctx.Services.GetRequiredService<DialogService>();
             var pagina = ctx.Render<JalnoVo.Client.Pages.Welvilix.Welvilix>();
-            pagina.WaitForAssertion(() => Assert.NotEmpty(pagina.FindComponents<RadzenDropDown<string>>()[0].Instance.Data), TimeSpan.FromSeconds(20));
+            pagina.WaitForAssertion(() => Assert.NotEmpty(pagina.FindComponents<RadzenDropDown<string>>()[0].Instance.Data));
             await ctx.DisposeComponentsAsync();
             _ = dialogos.OpenAsync<JalnoVo.Client.Pages.Welvilix.ModalArchivo>("Archivos");
             dialogos.Close();
