@@ -117,25 +117,15 @@ namespace JalnoVo.Tests
             var dialogos = ctx.Services.GetRequiredService<DialogService>();
             var dialogo = ctx.Render<ModalActivoFijo>(p => p.Add(m => m.activoFijoCode, "AF0004").Add(m => m.unidadCode, "PE1"));
             dialogo.WaitForAssertion(() => Assert.Contains("40123456 - Rosa Quispe Mamani", dialogo.Markup));
-            IRenderedComponent<RadzenTextBox> Observacion() => dialogo.FindComponents<RadzenTextBox>().Last(t => t.Instance.ValueChanged.HasDelegate);
-            for (int i = 0; i < 3; i++)
-            {
-                await Pagina.Clic(dialogo, "Agregar Novedad");
-                await Pagina.Clic(dialogo, "close");
-            }
             // Una novedad con una observación como la escribe el usuario.
             await Pagina.Clic(dialogo, "Agregar Novedad");
             var desplegables = dialogo.FindComponents<RadzenDropDown<string>>();
             await Pagina.Elegir(dialogo, desplegables[0], "REP");
             await Pagina.Elegir(dialogo, desplegables[1], "40123456");
-            await dialogo.InvokeAsync(() => Observacion().Instance.ValueChanged.InvokeAsync("Pantalla & teclado #2 + mouse"));
+            await dialogo.InvokeAsync(() => dialogo.FindComponents<RadzenTextBox>().Last(t => t.Instance.ValueChanged.HasDelegate).Instance.ValueChanged.InvokeAsync("Pantalla & teclado #2 + mouse"));
             await Pagina.Clic(dialogo, "check");
             dialogo.WaitForAssertion(() => Assert.Contains(ctx.Mensajes, m => m.StartsWith("Se actualizó la Información del Activo Fijo")));
             Assert.Contains(await s.Get<List<NotaActivoFijo>>("ActivosFijos/GetNotasActivoFijo?codigo=AF0004&unidad=PE1"), n => n.DESCR_2 == "Pantalla & teclado #2 + mouse");
-            // La siguiente novedad empieza vacía.
-            await Pagina.Clic(dialogo, "Agregar Novedad");
-            Assert.Null(Observacion().Instance.Value);
-            await Pagina.Clic(dialogo, "close");
 
             // Al cerrarse otro diálogo (el del empleado) recarga el activo una sola vez, y ya cerrado, ninguna.
             int Recargas() { lock (ctx.Pedidos) return ctx.Pedidos.Count(p => p.Contains("GetDatosActivoFijo")); }

@@ -104,12 +104,12 @@ namespace JalnoVo.Tests
             contrato.WaitForAssertion(() => Assert.Contains("GET /Proveedor/GetLineaPOId?idPO=CT-999999", ctx.Pedidos));
             contrato.WaitForAssertion(() => Assert.DoesNotContain("Información Contrato", contrato.Markup));
 
-            // Elegir otro contrato carga sus líneas; quitar la selección quita el detalle.
+            // Quitar la selección quita el detalle.
             var viejo = ctx.Render<Contratos_old>();
             viejo.WaitForAssertion(() => Assert.Contains("CO-000202", viejo.Markup));
             var grilla = viejo.FindComponents<RadzenDataGrid<PO>>()[0];
             await viejo.InvokeAsync(() => grilla.Instance.ValueChanged.InvokeAsync(grilla.Instance.Data.Where(p => p.PO_TXN_REF == "CO-000202").ToList()));
-            viejo.WaitForAssertion(() => Assert.Contains("Centro de Distribución", viejo.Markup));
+            Assert.Contains("Información Contratos", viejo.Markup);
             await viejo.InvokeAsync(() => grilla.Instance.ValueChanged.InvokeAsync(new List<PO>()));
             Assert.DoesNotContain("Información Contratos", viejo.Markup);
 

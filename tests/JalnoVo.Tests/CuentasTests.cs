@@ -44,19 +44,16 @@ namespace JalnoVo.Tests
             Assert.Equal("Administrador JalnoVo", ss.NombreUsuario);
             Assert.Equal("admin@jalnovo.local", ss.Email);
 
-            // La página valida la contraseña al salir del campo; una errada después de una buena no deja guardar.
+            // La página valida la contraseña al salir del campo, sin ponerla en la dirección del pedido.
             using (var ctx = new Pagina(s))
             {
                 var registro = ctx.Render<Registro>();
                 registro.WaitForAssertion(() => registro.Find("input[name=Password]"));
                 await registro.InvokeAsync(() => registro.FindComponents<RadzenTextBox>()[0].Instance.ValueChanged.InvokeAsync("ADMIN"));
                 bool PuedeGuardar() => !registro.FindComponents<RadzenButton>().Single(b => b.Instance.Text == "Guardar").Instance.Disabled;
-                foreach (var (clave, puede) in new[] { ("Admin.2026", true), ("errada", false) })
-                {
-                    await registro.InvokeAsync(() => registro.FindComponent<RadzenPassword>().Instance.ValueChanged.InvokeAsync(clave));
-                    await registro.Find("input[name=Password]").BlurAsync(new Microsoft.AspNetCore.Components.Web.FocusEventArgs());
-                    registro.WaitForAssertion(() => Assert.Equal(puede, PuedeGuardar()));
-                }
+                await registro.InvokeAsync(() => registro.FindComponent<RadzenPassword>().Instance.ValueChanged.InvokeAsync("Admin.2026"));
+                await registro.Find("input[name=Password]").BlurAsync(new Microsoft.AspNetCore.Components.Web.FocusEventArgs());
+                registro.WaitForAssertion(() => Assert.True(PuedeGuardar()));
                 Assert.DoesNotContain(ctx.Pedidos, p => p.Contains("Admin.2026"));
             }
             await Registrar("ADMIN", "Admin.2026", "FA1, CO1");

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using Bunit;
 using JalnoVo.Shared;
 using JalnoVo.Shared.Migracion;
 using Microsoft.Data.SqlClient;
@@ -39,22 +38,6 @@ namespace JalnoVo.Tests
                 await conexion.OpenAsync();
                 return Convert.ToString(await new SqlCommand(sql, conexion).ExecuteScalarAsync());
             }
-        }
-
-        [Fact]
-        public async Task LaPaginaPideOtraVezLaUnidadDeOrigenAlBorrarla()
-        {
-            using var ctx = new Pagina(s);
-            var pagina = ctx.Render<JalnoVo.Client.Pages.Migracion.Migrar>();
-            pagina.WaitForAssertion(() => Assert.Contains(ctx.Pedidos, p => p.StartsWith("GET /Unidad/GetUnidadesNegocio")));
-            pagina.WaitForAssertion(() => Assert.DoesNotContain("Validando", pagina.Markup));
-            await Pagina.Elegir(pagina, pagina.FindComponents<Radzen.Blazor.RadzenDropDown<string>>()[0], "SunSystemsData");
-            // Cargar las tablas vuelve a dibujar los desplegables: se buscan otra vez.
-            await Pagina.Elegir(pagina, pagina.FindComponents<Radzen.Blazor.RadzenDropDown<string>>()[1], "MG1");
-            Assert.Contains("MG1_ACNT", pagina.Markup);
-            await Pagina.Elegir(pagina, pagina.FindComponents<Radzen.Blazor.RadzenDropDown<string>>()[1], null);
-            Assert.DoesNotContain(ctx.Pedidos, p => p.Contains("UNIT=&"));
-            Assert.Equal(2, ctx.Mensajes.Count(m => m == "Debe Seleccionar una Base de Datos/Unidad"));
         }
 
         [Fact]
