@@ -204,7 +204,7 @@ namespace JalnoVo.Server.Controllers
             var ph = await db.QueryAsync(sp, bd, commandType: CommandType.Text);
             return Ok(new { respuesta = "ok" });
             }
-            catch(Exception ex)
+            catch(Exception)
             {
             return StatusCode(500, new { respuesta = "error" });
             }
