@@ -17,7 +17,7 @@ namespace JalnoVo.Tests
 {
     /// <summary>
     /// Una página del cliente con bUnit, con sus servicios como en Program.cs del cliente, sobre el servidor
-    /// de la prueba; anota cada pedido que hace. El usuario PAGINAS tiene todas las unidades de ejemplo.
+    /// de la prueba; anota cada pedido que hace. El usuario PAGINAS tiene las unidades que usan estas pruebas.
     /// </summary>
     public sealed class Pagina : BunitContext
     {
